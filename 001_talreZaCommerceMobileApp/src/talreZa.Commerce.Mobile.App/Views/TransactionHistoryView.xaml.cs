@@ -1,0 +1,69 @@
+using Syncfusion.XForms.PopupLayout;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talreZa.Commerce.Mobile.App.Helpers;
+using talreZa.Commerce.Mobile.App.ViewModels;
+using talreZa.Commerce.Mobile.App.Dependencies;
+using Xamarin.Essentials;
+using Syncfusion.SfDataGrid.XForms;
+using talreZa.Commerce.Mobile.App.Services;
+using Device = Xamarin.Forms.Device;
+using Plugin.Settings;
+using talreZa.Commerce.Mobile.App.Models;
+
+namespace talreZa.Commerce.Mobile.App.Views
+{
+    /// <summary>
+    /// Transaction history screen
+    /// </summary>
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TransactionHistoryView : ContentView
+    {
+        #region Variables
+        const int _smallWidthResolution = 829;
+        const int _smallHeightResolution = 1793;
+        const int _mediumWidthResolution = 1440;
+        const int _mediumHeightResolution = 2688;
+        #endregion
+
+        #region Public Properties
+
+        /// <summary>
+        /// It Gets and Sets Order Histories
+        /// </summary>
+        public List<TransactionModel> OrderHistories { get; set; }
+
+        #endregion
+
+        #region Constructor
+        /// <summary>
+        /// Initializes a new instance of the <see cref="TransactionHistoryView" /> class.
+        /// </summary>
+        public TransactionHistoryView()
+        {
+
+            InitializeComponent();
+            dataGrid.GridStyle.AlternatingRowColor = Color.FromHex("#E3E4F4");
+            dataGrid.GridLoaded += DataGrid_GridLoaded;
+        }
+
+        private void DataGrid_GridLoaded(object sender, GridLoadedEventArgs e)
+        {
+            dataGrid.GridStyle.AlternatingRowColor = Color.FromHex("#E3E4F4");
+        }
+        #endregion
+
+        #region Methods
+
+        #region public
+        public async Task LoadTransactions()
+        {
+            await ((TransactionHistoryViewModel)this.BindingContext).LoadTransactionHistory();
+        }
+        #endregion
+        #endregion
+    }
+}

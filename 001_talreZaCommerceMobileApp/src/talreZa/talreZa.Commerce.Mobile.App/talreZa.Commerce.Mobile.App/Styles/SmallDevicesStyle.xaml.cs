@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace talreZa.Commerce.Mobile.App.Styles
+{
+    public partial class SmallDevicesStyle : ResourceDictionary
+    {
+        public SmallDevicesStyle()
+        {
+            InitializeComponent();
+        }
+
+        public static SmallDevicesStyle SharedInstance { get; } = new SmallDevicesStyle();
+    }
+}
