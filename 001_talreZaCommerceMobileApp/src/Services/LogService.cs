@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using talreZa.Commerce.Mobile.App.Validation;
 using talreZa.Commerce.Mobile.App.Common;
 using talreZa.Commerce.Mobile.App.Models;
 using Xamarin.Essentials;

@@ -117,7 +117,7 @@ namespace talreZa.Commerce.Mobile.App.Services
             {
                 var response = await PostServiceSingleResult<dynamic, UniqueUser>("/Plugins/Loyalty/ForgotPIN", user);
 
-                retval = ((response.ResultStatus != null) && (response.ResultStatus.StatusCode == Validation.StatusCode.Success));
+                retval = ((response.ResultStatus != null) && (response.ResultStatus.StatusCode == StatusCode.Success));
             }
 
             return retval;

@@ -1,7 +1,6 @@
 using talreZa.Commerce.Mobile.App.Common;
 using talreZa.Commerce.Mobile.App.Models;
 using talreZa.Commerce.Mobile.App.Services;
-using talreZa.Commerce.Mobile.App.Validation;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -7,12 +7,7 @@ namespace talreZa.Commerce.Mobile.App.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductView : ContentView
     {
-        public ProductView()
-        {
-            InitializeComponent();
-        }
-
-        private ViewCell CreateProductItemCell()
+        private ViewCell LoadSelectedProductItemTemplate()
         {
             var frame = new Frame
             {
@@ -65,13 +60,6 @@ namespace talreZa.Commerce.Mobile.App.Views
             frame.Content = grid;
 
             return new ViewCell { View = frame };
-        }
-
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

@@ -6,9 +6,5 @@ namespace talreZa.Commerce.Mobile.App.Views
   [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class SettingsView : ContentView
   {
-    public SettingsView()
-    {
-      this.InitializeComponent();
-    }
   }
 }

@@ -59,14 +59,5 @@ namespace talreZa.Commerce.Mobile.App.Views
                 return layout;
             });
         }
-
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-            return Application.Current.Resources[key];
-        }
     }
 }

@@ -18,6 +18,10 @@ namespace talreZa.Commerce.Mobile.App.Views
             this.InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
             indicator.PopupView.PopupStyle.BorderColor = Color.Transparent;
+            indicator.PopupView.ContentTemplate = CreateBusyIndicatorTemplate();
+            upgrade.PopupView.HeaderTemplate = CreateUpdateHeaderTemplate();
+            upgrade.PopupView.ContentTemplate = CreateUpgradeContentTemplate();
+            upgrade.PopupView.FooterTemplate = CreateUpgradeFooterTemplate();
         }
 
         public void AddMessage(string title, string messageBody)
@@ -321,6 +325,7 @@ namespace talreZa.Commerce.Mobile.App.Views
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
+                PrepareMainPage();
             });
         }
         #endregion

@@ -6,7 +6,7 @@ namespace talreZa.Commerce.Mobile.App.Views
     public partial class ProductView : ContentView
     {
 
-        private object LoadDataTemplate()
+        private object LoadProductItemTemplate()
         {
             var descriptionLabel = new Label
             {

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 
 using Syncfusion.SfDataGrid.XForms;
-using talreZa.Commerce.Mobile.App.Model;
 using talreZa.Commerce.Mobile.App.ViewModels;
 using talreZa.Commerce.Mobile.App.Services;
 using talreZa.Commerce.Mobile.App.Common;
 
-using talreZa.Commerce.Mobile.App.Interfaces;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfBusyIndicator.XForms;
@@ -17,8 +15,8 @@ namespace talreZa.Commerce.Mobile.App.Views
 {
     public partial class TransactionHistoryView : ContentView
     {
-        public Dictionary<string, Transaction> LastTransactions { get; set; }
-        public Dictionary<string, Transaction> SkeletonLastTransactions { get; set; }
+        public Dictionary<string, Models.TransactionModel> LastTransactions { get; set; }
+        public Dictionary<string, Models.TransactionModel> SkeletonLastTransactions { get; set; }
         public string cashiertransactionChangesQuery { get; set; }
         public DataGridGestureHandler DataGridGestureHandler { get; set; }
 

@@ -4,9 +4,7 @@ using Xamarin.Forms.Xaml;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using talreZa.Commerce.Mobile.App.Helpers;
 using talreZa.Commerce.Mobile.App.ViewModels;
-using talreZa.Commerce.Mobile.App.Dependencies;
 using Xamarin.Essentials;
 using Syncfusion.SfDataGrid.XForms;
 using talreZa.Commerce.Mobile.App.Services;
@@ -48,6 +46,11 @@ namespace talreZa.Commerce.Mobile.App.Views
             InitializeComponent();
             dataGrid.GridStyle.AlternatingRowColor = Color.FromHex("#E3E4F4");
             dataGrid.GridLoaded += DataGrid_GridLoaded;
+
+            if (Device.RuntimePlatform != Device.UWP)
+            {
+                DependencyService.Get<IDviceSpecificMethodService>().LockLandscape(true);
+            }
         }
 
         private void DataGrid_GridLoaded(object sender, GridLoadedEventArgs e)

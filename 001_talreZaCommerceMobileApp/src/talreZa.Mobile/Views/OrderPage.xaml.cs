@@ -57,7 +57,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             return grid;
         }
 
-        private sealed partial class ConfirmTitleTemplate
+        private sealed partial class bp
         {
             internal object LoadDataTemplate()
             {
@@ -65,7 +65,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             }
         }
 
-        private sealed class CancelWarningTemplate
+        private sealed class bq
         {
             internal object[] parentValues;
             internal OrderPage root;
@@ -79,10 +79,49 @@ namespace talreZa.Commerce.Mobile.App.Views
             }
         }
 
-        private sealed partial class PopupTemplate
+        private sealed partial class bm
         {
             internal object[] parentValues;
             internal OrderPage root;
+
+            internal object LoadDataTemplate()
+            {
+                var grid = CreateMessageLayout(parentValues, null, "LabelUpgradeAppTitle");
+                ((Label)((StackLayout)grid.Children[0]).Children[0]).SetBinding(Label.TextProperty, "TitleWarning");
+                return grid;
+            }
+        }
+
+        private sealed class bn
+        {
+            internal object[] parentValues;
+            internal OrderPage root;
+
+            internal object LoadDataTemplate() => root.LoadWarningTemplate();
+        }
+
+        private sealed class br
+        {
+            internal object[] parentValues;
+            internal OrderPage root;
+
+            internal object LoadDataTemplate() => ((DataTemplate)root.Resources["DataTemplate_CartItemDelete"]).CreateContent();
+        }
+
+        private sealed class bs
+        {
+            internal object[] parentValues;
+            internal OrderPage root;
+
+            internal object LoadDataTemplate() => ((DataTemplate)root.Resources["LoadDataTemplate"]).CreateContent();
+        }
+
+        private sealed class bt
+        {
+            internal object[] parentValues;
+            internal OrderPage root;
+
+            internal object LoadDataTemplate() => root.CreateCartBusyIndicatorTemplate().CreateContent();
         }
     }
 }

@@ -129,6 +129,7 @@ namespace talreZa.Commerce.Mobile.App.Services
             {
                 Common.Config.NotificationHub = new Common.NotificationHubConfig(setting.HubName, setting.HubConnectionString, setting.ProjectID);
                 Settings.StoreClosed = !setting.EnableXpressOrdering;
+                Settings.EnableXpressOrdering = setting.EnableXpressOrdering;
                 Settings.EnableRecurringOrder = setting.EnableRecurringOrder;
                 Settings.EnableMultiLocation = setting.EnableMultiLocation;
                 Settings.EnableFinalizeInStore = setting.EnableFinalizeInStore;

@@ -1,5 +1,3 @@
-using talreZa.Commerce.Mobile.App.Helpers;
-using talreZa.Commerce.Mobile.App.Model;
 using talreZa.Commerce.Mobile.App.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,11 +6,8 @@ namespace talreZa.Commerce.Mobile.App.Views
 {
     public partial class ProductView : ContentView
     {
-        public ProductView()
+        private object LoadCondimentGroupHeaderTemplate()
         {
-            InitializeComponent();
-
-            lstView.ItemTemplate = new DataTemplate(() =>
             {
                 //Template
                 Frame _frame = new Frame()
@@ -34,7 +29,7 @@ namespace talreZa.Commerce.Mobile.App.Views
                 _frame.Content = _labelCondimentTitle;
 
                 return _frame;
-            });
+            }
         }
     }
 }

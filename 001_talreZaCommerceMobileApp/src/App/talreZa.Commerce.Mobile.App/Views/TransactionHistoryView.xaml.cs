@@ -3,7 +3,8 @@ using Xamarin.Forms;
 
 namespace talreZa.Commerce.Mobile.App.Views {
 	public partial class TransactionHistoryView : ContentView {
-		private sealed partial class dh {
+		private sealed partial class ReceiptPopupFooterTemplate {
+			internal TransactionHistoryView root;
 			internal object LoadDataTemplate () {
 				var contentLayout = new StackLayout {
 					Padding = new Thickness (10, 10, 0, 0)

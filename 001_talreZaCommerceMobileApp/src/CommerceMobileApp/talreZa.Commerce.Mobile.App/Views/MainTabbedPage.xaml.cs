@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Syncfusion.XForms.TabView;
-using talreZa.Commerce.Mobile.App.Common.Interfaces;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.Buttons;
@@ -13,15 +12,6 @@ namespace talreZa.Commerce.Mobile.App.Views
         #region Fields
 
         #endregion Fields
-
-        #region Constructors
-
-        public MainTabbedPage()
-        {
-            InitializeComponent();
-        }
-
-        #endregion Constructors
 
         #region Templates
 

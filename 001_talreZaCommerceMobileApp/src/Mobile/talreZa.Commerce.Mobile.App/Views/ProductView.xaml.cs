@@ -1,5 +1,6 @@
 using talreZa.Commerce.Mobile.App.Models;
 using talreZa.Commerce.Mobile.App.ViewModels;
+using System;
 using System.Linq;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPicker.XForms;
@@ -16,12 +17,6 @@ namespace talreZa.Commerce.Mobile.App.Views
     public partial class ProductView : ContentView
     {
         #region Constructor
-        public ProductView()
-        {
-            InitializeComponent();
-            this.InitializeGroupDescriptor();
-        }
-
         /// <summary>
         /// Occurs when Ok button is clicked in the Quantity list
         /// </summary>
@@ -78,6 +73,15 @@ namespace talreZa.Commerce.Mobile.App.Views
 
         private void quantity_ValueChanged(object sender, ValueEventArgs e)
         {
+            try
+            {
+                if (Convert.ToDouble(quantity.Value) < Convert.ToDouble(quantity.Minimum))
+                    quantity.Value = quantity.Minimum;
+            }
+            catch
+            {
+                quantity.Value = quantity.Minimum;
+            }
             Device.InvokeOnMainThreadAsync(() =>
             {
                 int quantity = 0;

@@ -3,13 +3,8 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 using talreZa.Commerce.Mobile.App.ViewModels;
 using Xamarin.Essentials;
-using static talreZa.Commerce.Mobile.App.Enums.OperationSource;
 using Syncfusion.XForms.PopupLayout;
-using talreZa.Commerce.Mobile.App.Settings;
-using talreZa.Commerce.Mobile.App.Enums;
-using talreZa.Commerce.Mobile.App.Helper;
 using Syncfusion.XForms.Buttons;
-using talreZa.Commerce.Mobile.App.Model;
 using Xamarin.Forms.Xaml.Internals;
 
 namespace talreZa.Commerce.Mobile.App.Views
@@ -17,11 +12,6 @@ namespace talreZa.Commerce.Mobile.App.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingsView : ContentView
 	{
-		public SettingsView ()
-		{
-			InitializeComponent ();
-		}
-
 		private DataTemplate CreateClearDataHeaderTemplate()
 		{
 			return new DataTemplate(() =>

@@ -3,28 +3,14 @@ using Xamarin.Forms.Xaml;
 using Syncfusion.SfDataGrid.XForms;
 using talreZa.Commerce.Mobile.App.Common;
 using Xamarin.Essentials;
-using talreZa.Commerce.Mobile.App.DAL.Models;
-using talreZa.Commerce.Mobile.App.DAL;
-using talreZa.Commerce.Mobile.App.DAL.Models.ServiceRequestModels;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using Syncfusion.DataSource;
-using talreZa.Commerce.Mobile.App.DAL.Models.ResponseModels;
 
 namespace talreZa.Commerce.Mobile.App.Views
 {
     public partial class TransactionHistoryView : ContentView
     {
-        private object FindStaticResource(string key)
-        {
-            object value;
-            if (Resources != null && Resources.TryGetValue(key, out value))
-                return value;
-            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
-        }
-
         private DataTemplate CreateTotalAmountTemplate()
         {
             return new DataTemplate(() =>

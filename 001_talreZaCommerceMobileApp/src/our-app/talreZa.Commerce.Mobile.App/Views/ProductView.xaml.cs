@@ -1,8 +1,4 @@
 using talreZa.Commerce.Mobile.App.Common;
-using talreZa.Commerce.Mobile.App.Common.Themes;
-using talreZa.Commerce.Mobile.App.MobileDataServices;
-using talreZa.Commerce.Mobile.App.Views.SubViews;
-using talreZa.Commerce.Mobile.App.ViewModels.SubViewModels;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfNumericUpDown.XForms;
 using System;
@@ -25,25 +21,9 @@ namespace talreZa.Commerce.Mobile.App.Views
         public ProductView()
         {
             InitializeComponent();
+            this.InitializeGroupDescriptor();
             cultureInfo = ConstantSettings.CULTURE;
             // NumericUp Down view https://help.syncfusion.com/xamarin/numeric-textbox/button-customization#increment-and-decrement-icon
-        }
-
-        public void quantity_ValueChanged(object sender, ValueEventArgs args)
-        {
-            try
-            {
-                if (Convert.ToDouble(quantity.Value) < Convert.ToDouble(quantity.Minimum))
-                    quantity.Value = quantity.Minimum;
-            }
-            catch
-            {
-                quantity.Value = quantity.Minimum;
-            }
-            finally
-            {
-                this.BindingContext.ExecuteMethod("QuantityValueChanged");
-            }
         }
 
         private void InitializeComponent()
@@ -191,6 +171,16 @@ namespace talreZa.Commerce.Mobile.App.Views
             grid.Children.Add(content);
             scrollView.Content = grid;
             Content = scrollView;
+        }
+
+        private object LoadCondimentItemTemplate()
+        {
+            return new cb { parentValues = new object[] { this } }.LoadDataTemplate();
+        }
+
+        private sealed partial class cb
+        {
+            internal object[] parentValues;
         }
 
         private static EventToCommandBehavior CreateEventToCommandBehavior(string eventName, string commandPath, IValueConverter converter)

@@ -1,8 +1,6 @@
 namespace talreZa.Commerce.Mobile.App.Views
 {
     using talreZa.Commerce.Mobile.App.Common;
-    using talreZa.Commerce.Mobile.App.Helpers;
-    using talreZa.Commerce.Mobile.App.Model;
     using talreZa.Commerce.Mobile.App.Services;
     using talreZa.Commerce.Mobile.App.ViewModels;
 
@@ -24,19 +22,12 @@ namespace talreZa.Commerce.Mobile.App.Views
         private SfPopupLayout popup;
         private SfPopupLayout indicator;
 
-        public TransactionHistoryView()
-        {
-            InitializeComponent();
-
-            if (Device.RuntimePlatform != Device.UWP)
-            {
-                DependencyService.Get<IDviceSpecificMethodService>().LockLandscape(true);
-            }
-        }
-
         private void InitializeComponent()
         {
             transactionHistory = this;
+            var nameScope = Xamarin.Forms.Internals.NameScope.GetNameScope(this) ?? new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("transactionHistory", this);
             if (StyleId == null)
             {
                 StyleId = "transactionHistory";
@@ -149,6 +140,77 @@ namespace talreZa.Commerce.Mobile.App.Views
             layoutGrid.Children.Add(indicator);
 
             Content = layoutGrid;
+        }
+
+        private sealed class ReceiptNumberHeaderTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateReceiptHeaderTemplate().CreateContent();
+        }
+
+        private sealed class ReceiptNumberCellTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateTransactionItemView();
+        }
+
+        private sealed class TransactionTypeHeaderTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateTransactionHeaderTemplate().CreateContent();
+        }
+
+        private sealed class TransactionTypeCellTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate()
+            {
+                var transactionTypeLabel = new Label { Style = (Style)root.FindStaticResource("TransactionGridLabel") };
+                transactionTypeLabel.SetBinding(Label.TextProperty, "TransactionType");
+                return transactionTypeLabel;
+            }
+        }
+
+        private sealed class TotalAmountHeaderTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateAmountHeaderTemplate().CreateContent();
+        }
+
+        private sealed class TotalAmountCellTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateTotalAmountTemplate().CreateContent();
+        }
+
+        private sealed class ReceiptContentsHeaderTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateSelectionTemplate().CreateContent();
+        }
+
+        private sealed class ReceiptContentsCellTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.LoadDataTemplate();
+        }
+
+        private sealed class ReceiptPopupHeaderTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateReceiptPopupHeaderTemplate().CreateContent();
+        }
+
+        private sealed class ReceiptPopupContentTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateReceiptTemplate().CreateContent();
+        }
+
+        private sealed class LoadingPopupContentTemplate
+        {
+            internal TransactionHistoryView root;
+            internal object LoadDataTemplate() => root.CreateBusyIndicatorTemplate().CreateContent();
         }
     }
 }

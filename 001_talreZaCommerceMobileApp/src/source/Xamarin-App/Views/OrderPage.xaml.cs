@@ -1,6 +1,5 @@
 namespace talreZa.Commerce.Mobile.App.Views
 {
-    using talreZa.Commerce.Mobile.App.Hardware.XPoint;
     using Syncfusion.SfBarcode.XForms;
     using Syncfusion.XForms.Buttons;
     using Xamarin.Forms;
@@ -9,9 +8,5 @@ namespace talreZa.Commerce.Mobile.App.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderPage : ContentPage
     {
-        public OrderPage()
-        {
-            this.InitializeComponent();
-        }
     }
 }

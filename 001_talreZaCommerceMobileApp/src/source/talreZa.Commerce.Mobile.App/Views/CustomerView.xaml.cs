@@ -1,7 +1,4 @@
 using talreZa.Commerce.Mobile.App.Common;
-using talreZa.Commerce.Mobile.App.Interface;
-using talreZa.Commerce.Mobile.App.Model;
-using talreZa.Commerce.Mobile.App.ViewModel;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -18,6 +15,11 @@ namespace talreZa.Commerce.Mobile.App.Views
         const int _smallHeightResolution = 1793;
         const int _mediumWidthResolution = 1440;
         const int _mediumHeightResolution = 2688;
+        private CustomerView loyalty;
+        private Syncfusion.SfBarcode.XForms.SfBarcode barcode;
+        private Syncfusion.SfBarcode.XForms.QRBarcodeSettings barcodeSetting;
+        private Syncfusion.XForms.PopupLayout.SfPopupLayout popup;
+        private Syncfusion.SfBusyIndicator.XForms.SfBusyIndicator busyindicator;
         public CustomerView()
         {
             InitializeComponent();

@@ -15,9 +15,5 @@ namespace talreZa.Commerce.Mobile.App.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingsView : ContentView
     {
-        public SettingsView()
-        {
-            InitializeComponent();
-        }
     }
 }

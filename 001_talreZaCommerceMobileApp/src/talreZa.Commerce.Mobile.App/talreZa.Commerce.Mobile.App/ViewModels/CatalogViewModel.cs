@@ -1,6 +1,5 @@
 using talreZa.Commerce.Mobile.App.Models;
 using talreZa.Commerce.Mobile.App.Services;
-using talreZa.Commerce.Mobile.App.Services.FTKeyboardScanner;
 using talreZa.Commerce.Mobile.App.Views;
 using Syncfusion.ListView.XForms;
 using System;
@@ -10,7 +9,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using talreZa.Commerce.Mobile.App.Common;
 using talreZa.Commerce.Mobile.App.Services;
-using talreZa.Commerce.Mobile.App.Services.FTKeyboardScanner;
 using talreZa.Commerce.Mobile.App.Models;
 
 namespace talreZa.Commerce.Mobile.App.ViewModels

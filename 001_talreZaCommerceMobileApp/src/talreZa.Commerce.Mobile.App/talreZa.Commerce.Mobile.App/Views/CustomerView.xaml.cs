@@ -101,5 +101,26 @@ namespace talreZa.Commerce.Mobile.App.Views
                 return value as Style;
             return null;
         }
+
+        private sealed class PopupHeaderTemplate
+        {
+            internal CustomerView root;
+            internal object[] parentValues;
+            internal object LoadDataTemplate () => root.CreateTermsHeaderTemplate ().CreateContent ();
+        }
+
+        private sealed class PopupContentTemplate
+        {
+            internal CustomerView root;
+            internal object[] parentValues;
+            internal object LoadDataTemplate () => root.CreateTermsContentTemplate ().CreateContent ();
+        }
+
+        private sealed class PopupFooterTemplate
+        {
+            internal CustomerView root;
+            internal object[] parentValues;
+            internal object LoadDataTemplate () => root.CreateTermsFooterTemplate ().CreateContent ();
+        }
     }
 }

@@ -1,6 +1,5 @@
 using talreZa.Commerce.Mobile.App.Common;
 using talreZa.Commerce.Mobile.App.Models;
-using talreZa.Commerce.Mobile.App.Services.Helpers;
 using talreZa.Commerce.Mobile.App.ViewModels;
 using Syncfusion.SfCalendar.XForms;
 using Syncfusion.SfPicker.XForms;

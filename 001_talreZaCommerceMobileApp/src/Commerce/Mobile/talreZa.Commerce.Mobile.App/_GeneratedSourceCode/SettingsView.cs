@@ -91,13 +91,13 @@ namespace talreZa.Commerce.Mobile.App.Views {
             }
         }
         
-        private sealed partial class DeleteAccountContentTemplate {
+        private sealed partial class DeleteAccountHeaderTemplate {
             
             internal object[] parentValues;
             
             internal global::talreZa.Commerce.Mobile.App.Views.SettingsView root;
             
-            public DeleteAccountContentTemplate() {
+            public DeleteAccountHeaderTemplate() {
             }
         }
     }

@@ -7,6 +7,8 @@ using talreZa.Commerce.Mobile.App.Common;
 namespace talreZa.Commerce.Mobile.App.Views {
     public partial class CheckoutView : ContentView {
         private sealed partial class ae {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate() {
                 var cell = new ViewCell();
                 var grid = new Grid();

@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using System.Net;
-using talreZa.Commerce.Mobile.App.Validation;
 using talreZa.Commerce.Mobile.App.Common;
 using talreZa.Commerce.Mobile.App.Models;
 using Xamarin.Essentials;

@@ -4,11 +4,6 @@ namespace talreZa.Commerce.Mobile.App.Styles
 {
     public partial class SmallDevicesStyle : ResourceDictionary
     {
-        public SmallDevicesStyle()
-        {
-            InitializeComponent();
-        }
-
         public static SmallDevicesStyle SharedInstance { get; } = new SmallDevicesStyle();
     }
 }

@@ -23,11 +23,6 @@ namespace talreZa.Commerce.Mobile.App.Views
         private SfPopupLayout indicator;
         private SfPopupLayout indicatorCart;
 
-        public OrderPage()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             BindingContext = new OrderViewModel();

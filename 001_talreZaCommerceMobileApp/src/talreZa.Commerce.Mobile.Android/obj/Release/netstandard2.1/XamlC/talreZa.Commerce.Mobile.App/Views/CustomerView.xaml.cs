@@ -247,5 +247,7 @@ namespace talreZa.Commerce.Mobile.App.Views
 
 			Content = stackLayout0;
 		}
+
+		private void __InitComponentRuntime() => throw new System.NotSupportedException();
 	}
 }

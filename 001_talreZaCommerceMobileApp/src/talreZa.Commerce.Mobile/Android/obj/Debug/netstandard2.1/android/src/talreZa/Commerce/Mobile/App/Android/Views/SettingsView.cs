@@ -78,7 +78,7 @@ namespace talreZa.Commerce.Mobile.App.Views {
 			}
 			
 		}
-		private sealed partial class cj
+		private sealed partial class ch
 		{
 			internal object[] parentValues;
 			internal SettingsView root;

@@ -1,0 +1,6 @@
+namespace talreZa.Commerce.Mobile.App.Common
+{
+    public class BaseDataObject : ObservableObject
+    {
+    }
+}

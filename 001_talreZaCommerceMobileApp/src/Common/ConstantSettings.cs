@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace talreZa.Commerce.Mobile.App.Common
+{
+    public static class ConstantSettings
+    {
+        public static readonly CultureInfo CULTURE = new CultureInfo("en-AU");
+    }
+}

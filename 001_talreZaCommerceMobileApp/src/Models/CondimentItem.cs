@@ -1,0 +1,15 @@
+namespace talreZa.Commerce.Mobile.App.Models
+{
+    public class CondimentItem
+    {
+        public string UID { get; set; }
+        public string CondimentGroupId { get; set; }
+        public string CondimentID { get; set; }
+        public string PLUID { get; set; }
+        public string Description { get; set; }
+        public decimal Price { get; set; }
+        public string PriceCaption { get; set; }
+        public bool IsChargeable { get; set; }
+        public bool Selected { get; set; }
+    }
+}

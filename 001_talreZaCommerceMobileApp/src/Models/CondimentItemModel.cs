@@ -1,0 +1,14 @@
+namespace talreZa.Commerce.Mobile.App.Models
+{
+    public class CondimentItemModel
+    {
+        public string UID { get; set; }
+        public string CondimentGroupId { get; set; }
+        public string CondimentID { get; set; }
+        public string PLUID { get; set; }
+        public string Description { get; set; }
+        public decimal Price { get; set; }
+        public decimal PriceExclTax { get; set; }
+        public decimal PriceInclTax { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace talreZa.Commerce.Mobile.App.Services
+{
+    public enum ErrorSeverity
+    {
+        Low,
+        Medium,
+        High
+    }
+}

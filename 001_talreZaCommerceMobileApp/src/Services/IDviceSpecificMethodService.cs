@@ -1,0 +1,7 @@
+namespace talreZa.Commerce.Mobile.App.Services
+{
+    public interface IDviceSpecificMethodService
+    {
+        void LockLandscape(bool isLocked);
+    }
+}
