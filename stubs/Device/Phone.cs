@@ -118,9 +118,17 @@ namespace talreZa.Commerce.Device
         // Lets posted work run, walks the tree once (controls raise their Loaded events then) and waits again.
         private void Settle()
         {
-            _ui.WaitIdle();
+            _ui.WaitIdle(WaitingForUser);
             _ui.Invoke(() => Visible(Application.Current?.MainPage).Count());
-            _ui.WaitIdle();
+            _ui.WaitIdle(WaitingForUser);
+        }
+
+        private static bool WaitingForUser()
+        {
+            lock (Alerts.Open)
+            {
+                return Alerts.Open.Count > 0;
+            }
         }
 
         #region Screen

@@ -67,14 +67,14 @@ namespace talreZa.Commerce.Device
             return result;
         }
 
-        // Idle: nothing queued and no async void work outstanding, for a short settle time.
-        public void WaitIdle(int timeoutMs = 30000)
+        // Idle: nothing queued and no async void work outstanding (or only work waiting for the user), for a short settle time.
+        public void WaitIdle(Func<bool> waitingForUser, int timeoutMs = 30000)
         {
             var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             var quietSince = DateTime.UtcNow;
             while (DateTime.UtcNow < deadline)
             {
-                if (Volatile.Read(ref _pending) > 0 || Volatile.Read(ref _operations) > 0)
+                if (Volatile.Read(ref _pending) > 0 || (Volatile.Read(ref _operations) > 0 && !waitingForUser()))
                 {
                     quietSince = DateTime.UtcNow;
                 }

@@ -90,10 +90,9 @@ namespace Xamarin.Essentials
 
         public static Task OpenAsync(Uri uri)
         {
-            Console.WriteLine("Launcher: " + uri);
             lock (Opened)
             {
-                Opened.Add(uri.ToString());
+                Opened.Add(uri.OriginalString);
             }
             return Task.CompletedTask;
         }
