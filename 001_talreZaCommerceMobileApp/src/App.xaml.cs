@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using talreZa.Commerce.Mobile.App.Common;
+using talreZa.Commerce.Mobile.App.Models;
 using talreZa.Commerce.Mobile.App.Services;
 using talreZa.Commerce.Mobile.App.Styles;
 using talreZa.Commerce.Mobile.App.ViewModels;
@@ -48,7 +49,8 @@ namespace talreZa.Commerce.Mobile.App
             TabContents["SignUp"] = new SignupPage();
             TabContents["Login"] = new LoginPage();
             TabContents["AccessCode"] = new AccessCodePage();
-            TabContents["Customer"] = new CustomerView();
+            if (Settings.IsLoggedIn)
+                TabContents["Customer"] = new CustomerView();
             TabContents["LoyaltyBenefit"] = new LoyaltyBenefitView();
             TabContents["Specials"] = new SpecialsPage();
             TabContents["AboutUs"] = new AboutPage();

@@ -19,6 +19,7 @@ using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Application = Xamarin.Forms.Application;
+using SfDataGrid = Syncfusion.SfDataGrid.XForms.SfDataGrid;
 using SfListView = Syncfusion.ListView.XForms.SfListView;
 
 namespace talreZa.Commerce.Device
@@ -57,8 +58,8 @@ namespace talreZa.Commerce.Device
                     result = _ui.Invoke(() => Tap(arg));
                     break;
                 case "enter":
-                    var enter = arg.Split(' ', 2);
-                    result = _ui.Invoke(() => Enter(enter[0], enter.Length > 1 ? enter[1] : string.Empty));
+                    var enter = arg.StartsWith("\"") ? arg.Substring(1).Split('"', 2) : arg.Split(' ', 2);
+                    result = _ui.Invoke(() => Enter(enter[0], enter.Length > 1 ? enter[1].Trim() : string.Empty));
                     break;
                 case "answer":
                     result = _ui.Invoke(() => Answer(arg));
@@ -195,7 +196,7 @@ namespace talreZa.Commerce.Device
                     return picker.IsOpen ? "PICKER" + Id(element) : null;
                 case WebView web:
                     var html = Html(web);
-                    return html == null ? null : "WEB " + Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]+>", " ")), @"\s+", " ").Trim()
+                    return html == null ? null : "WEB " + Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(Regex.Replace(html, "<(style|script)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase), "<img[^>]*src=[\"']([^\"']*)[^>]*>", " [image $1] ", RegexOptions.IgnoreCase), "<[^>]+>", " ")), @"\s+", " ").Trim()
                         + string.Concat(Links(html).Select(l => $" <{l.Text} -> {l.Href}>"));
                 default:
                     return null;
@@ -250,13 +251,15 @@ namespace talreZa.Commerce.Device
                 case Button button: return button.Text;
                 case SfButton button: return button.Text;
                 case SfTabItem tab: return tab.Title;
+                case Entry entry: return entry.Placeholder;
                 default: return null;
             }
         }
 
-        private string Tap(string target)
+        private string Tap(string target) => Tap(Find(target), target);
+
+        private string Tap(Element element, string target = null)
         {
-            var element = Find(target);
             switch (element)
             {
                 case null:
@@ -302,6 +305,14 @@ namespace talreZa.Commerce.Device
                 if (current is SfTabItem tab)
                 {
                     return Tap(tab.Title);
+                }
+                if ((current == element && current is Layout) || current.Parent is SfDataGrid)
+                {
+                    var inner = Visible(current).FirstOrDefault(e => e is Button || e is SfButton);
+                    if (inner != null)
+                    {
+                        return Tap(inner);
+                    }
                 }
             }
             return "nothing to tap: " + target;

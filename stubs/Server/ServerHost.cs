@@ -296,7 +296,7 @@ namespace talreZa.Commerce.Server
             Map("/Plugins/Xpress/GetTransaction", (q, b) => List(Data.Orders
                 .Where(o => o.CustomerId.ToString() == Q(q, "customerId") && (o.Status == "Paid" || o.Status == "Refunded"))
                 .OrderByDescending(o => o.CreatedOn)
-                .Select(o => new { o.Id, OrderTotal = Money(Total(o)), o.CreatedOn, CollectionDate = o.PickupTime ?? o.CreatedOn.ToString("HH:mm"), PaymentStatus = o.Status, InvoiceImageUrl = $"Receipts.{o.Id}.txt" })));
+                .Select(o => new { o.Id, OrderTotal = Money(Total(o)), CreatedOn = o.CreatedOn.ToString("dd/MM/yyyy"), CollectionDate = o.PickupTime ?? o.CreatedOn.ToString("HH:mm"), PaymentStatus = o.Status, InvoiceImageUrl = $"Receipts.{o.Id}.txt" })));
             Page("/Receipts/{id}.txt", q => Data.Orders.FirstOrDefault(o => o.Id.ToString() == q("id")) is Order o ? Results.Text(Receipt(o)) : Results.NotFound());
             Map("/Plugins/Xpress/SendReceipt", (q, b) =>
             {
