@@ -59,6 +59,7 @@ namespace talreZa.Commerce.Mobile.App
             PageContents["MainPage"] = mainTabbedPage;
             await MainPage.Navigation.PushAsync(mainTabbedPage);
             ((MainPageViewModel)mainTabbedPage.BindingContext).TabCommand.Execute("0");
+            await ((SpecialsPage)TabContents["Specials"]).LoadSpecials();
         }
 
         #endregion Methods

@@ -288,7 +288,7 @@ namespace talreZa.Commerce.Server
             {
                 var c = Find(S(b, "customerId"));
                 if (c?.DeleteToken == null || c.DeleteToken != S(b, "token") || c.DeleteCode != S(b, "pinNumber")?.Trim())
-                    return Fail("Error", "The code you entered is incorrect.");
+                    return Envelope(false, 0, "Error", "The code you entered is incorrect.");
                 Data.Customers.Remove(c);
                 return One(true);
             });

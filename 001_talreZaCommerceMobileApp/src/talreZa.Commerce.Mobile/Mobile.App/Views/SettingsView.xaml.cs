@@ -10,7 +10,7 @@ namespace talreZa.Commerce.Mobile.App.Views
         {
             var container = new StackLayout();
             container.Padding = new Thickness(10);
-            var promptLabel = new Label() { Style = (Style)Resources["LabelSetting"], TextColor = Color.FromRgb(0, 0, 0), Text = "Are you sure you want to clear your data? Your local data will be cleared completely from this device", HorizontalOptions = LayoutOptions.Fill, };
+            var promptLabel = new Label() { Style = FindStyle("LabelSetting"), TextColor = Color.FromRgb(0, 0, 0), Text = "Are you sure you want to clear your data? Your local data will be cleared completely from this device", HorizontalOptions = LayoutOptions.Fill, };
             container.Children.Add(promptLabel);
             return container;
         }
@@ -37,7 +37,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             var popupTitleLable = new Label()
             {
                 Text = "Delete Account",
-                Style = (Style)Resources["PopupTitle"],
+                Style = FindStyle("PopupTitle"),
             };
 
             stackLayout.Children.Add(popupTitleLable);
