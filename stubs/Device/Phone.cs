@@ -49,36 +49,48 @@ namespace talreZa.Commerce.Device
         {
             var parts = line.Trim().Split(' ', 2);
             var arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
-            string result = null;
-            switch (parts[0].ToLowerInvariant())
+            string result;
+            try
             {
-                case "show":
-                    break;
-                case "tap":
-                    result = _ui.Invoke(() => Tap(arg));
-                    break;
-                case "enter":
-                    var enter = arg.StartsWith("\"") ? arg.Substring(1).Split('"', 2) : arg.Split(' ', 2);
-                    result = _ui.Invoke(() => Enter(enter[0], enter.Length > 1 ? enter[1].Trim() : string.Empty));
-                    break;
-                case "answer":
-                    result = _ui.Invoke(() => Answer(arg));
-                    break;
-                case "back":
-                    _ui.Post(_ => Activity.Current?.PressBack(), null);
-                    break;
-                case "open":
-                    result = _ui.Invoke(() => Open(arg));
-                    break;
-                case "notify":
-                    _ui.Post(_ => Activity.Current?.DeliverNewIntent(new Intent().PutExtra("message", arg)), null);
-                    break;
-                default:
-                    return "unknown command: " + parts[0];
+                result = Act(parts[0].ToLowerInvariant(), arg);
+            }
+            catch (Exception exception)
+            {
+                result = "! " + exception.GetType().Name + ": " + exception.Message;
             }
             Settle();
             var screen = Show();
             return result == null ? screen : result + Environment.NewLine + screen;
+        }
+
+        private string Act(string command, string arg)
+        {
+            if (WaitingForUser() && command != "show" && command != "answer")
+            {
+                return "an alert is open: answer it first";
+            }
+            switch (command)
+            {
+                case "show":
+                    return null;
+                case "tap":
+                    return _ui.Invoke(() => Tap(arg));
+                case "enter":
+                    var enter = arg.StartsWith("\"") ? arg.Substring(1).Split('"', 2) : arg.Split(' ', 2);
+                    return _ui.Invoke(() => Enter(enter[0], enter.Length > 1 ? enter[1].Trim() : string.Empty));
+                case "answer":
+                    return _ui.Invoke(() => Answer(arg));
+                case "back":
+                    _ui.Post(_ => Activity.Current?.PressBack(), null);
+                    return null;
+                case "open":
+                    return _ui.Invoke(() => Open(arg));
+                case "notify":
+                    _ui.Post(_ => Activity.Current?.DeliverNewIntent(new Intent().PutExtra("message", arg)), null);
+                    return null;
+                default:
+                    return "unknown command: " + command;
+            }
         }
 
         public string Show()
@@ -240,7 +252,8 @@ namespace talreZa.Commerce.Device
             var all = Visible(Application.Current?.MainPage).ToList();
             return all.FirstOrDefault(e => e.AutomationId == target || e.StyleId == target)
                 ?? all.FirstOrDefault(e => Text(e) == target)
-                ?? all.FirstOrDefault(e => Text(e)?.StartsWith(target, StringComparison.OrdinalIgnoreCase) == true);
+                ?? all.FirstOrDefault(e => Text(e)?.StartsWith(target, StringComparison.OrdinalIgnoreCase) == true)
+                ?? all.FirstOrDefault(e => e.GetType().Name == target);
         }
 
         private static string Text(Element element)

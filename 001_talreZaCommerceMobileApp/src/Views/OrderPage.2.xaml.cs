@@ -21,22 +21,22 @@ namespace talreZa.Commerce.Mobile.App.Views
 
 			Label label = new Label();
 			label.SetBinding(Label.TextProperty, new Binding("SubTitleWarning"));
-			label.Style = (Style)this.Resources["LabelUpgradeAppTitle"];
+			label.Style = (Style)FindResource(new object[] { this }, "LabelUpgradeAppTitle");
 			label.FontSize = 14;
-			label.TextColor = (Color)this.Resources["ForegroundPrimary"];
+			label.TextColor = (Color)FindResource(new object[] { this }, "ForegroundPrimary");
 			label.SetBinding(Label.IsVisibleProperty, new Binding("WarningStyle"));
 			panel.Children.Add(label);
 
 			Label contentWarnig = new Label();
 			contentWarnig.SetBinding(Label.TextProperty, new Binding("ContentWarning"));
 			contentWarnig.SetBinding(Label.IsVisibleProperty, new Binding("CommonLabelEnable"));
-			contentWarnig.Style = (Style)this.Resources["LabelUpgradeApp"];
+			contentWarnig.Style = (Style)FindResource(new object[] { this }, "LabelUpgradeApp");
 			panel.Children.Add(contentWarnig);
 
 			Label SubContentWarning = new Label();
 			SubContentWarning.SetBinding(Label.TextProperty, new Binding("SubContentWarning"));
 			SubContentWarning.SetBinding(Label.IsVisibleProperty, new Binding("WarningStyle"));
-			SubContentWarning.Style = (Style)this.Resources["LabelUpgradeApp"];
+			SubContentWarning.Style = (Style)FindResource(new object[] { this }, "LabelUpgradeApp");
 			SubContentWarning.FontAttributes = FontAttributes.Bold;
 			panel.Children.Add(SubContentWarning);
 

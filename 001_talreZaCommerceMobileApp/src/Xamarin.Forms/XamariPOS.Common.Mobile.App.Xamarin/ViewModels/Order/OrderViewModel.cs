@@ -1048,7 +1048,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
             Xamarin.Forms.MessagingCenter.Subscribe<ShoppingCartViewModel, decimal>(this, "UpdateItemTotalAfterRemoveItem", async (sender, arg) =>
             {
                 LowerHeaderText = "$" + arg.ToString("###,##0.00");
-                await LoadShoppingCartViewState();
+                if (ShoppingCartViewModel.ReloadCart)
+                    await LoadShoppingCartViewState();
             });
 
             Xamarin.Forms.MessagingCenter.Subscribe<PaymentViewModel, Guid>(this, "PaymentCompleted", (sender, arg) =>
