@@ -24,6 +24,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             pickupTime.CancelButtonClicked += this.PickupTime_CancelButtonClicked;
             pickupDate.SelectionChanged += this.PickupDate_SelectionChanged;
             pickupDate.OnMonthCellLoaded += this.PickupDate_OnMonthCellLoaded;
+            recurringPickupOptions.ItemTemplate = new Xamarin.Forms.DataTemplate(new ae { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
         private void PickupDate_OnMonthCellLoaded(object sender, MonthCellLoadedEventArgs e)

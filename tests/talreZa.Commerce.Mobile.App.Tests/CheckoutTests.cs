@@ -1,0 +1,88 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace talreZa.Commerce.Mobile.App.Tests
+{
+    public class CheckoutTests
+    {
+        private static PhoneSession AtPayment(out Server.ServerHost server)
+        {
+            server = OrderingTests.XpressServer();
+            var phone = OrderingTests.LoggedInAtTheMenu(server);
+            phone.Do("tap Food");
+            phone.Do("tap Banana Bread");
+            phone.Do("tap CartButton");
+            phone.Do("tap CheckoutButton");
+            phone.Do("tap PaymentButton");
+            return phone;
+        }
+
+        [Fact]
+        public void PicksAPickupTimeRefusesAClosedDayAndPays()
+        {
+            var server = OrderingTests.XpressServer();
+            using var phone = OrderingTests.LoggedInAtTheMenu(server);
+            phone.Do("tap Food");
+            phone.Do("tap Banana Bread");
+            phone.Do("tap CartButton");
+            var checkout = phone.Do("tap CheckoutButton");
+            Assert.Contains("CALENDAR", checkout);
+            var sunday = DateTime.Today.AddDays(((int)DayOfWeek.Sunday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 7);
+            Assert.Contains("date refused", phone.Do($"enter pickupDate {sunday:yyyy-MM-dd}"));
+            var time = Regex.Match(checkout, @"\((\d\d):(\d\d)");
+            Assert.Matches($@"\d\d/\d\d/\d{{4}} {time.Groups[1].Value}:{time.Groups[2].Value} #PickupDateTime", phone.Do($"enter pickupTime {time.Groups[1].Value} {time.Groups[2].Value}"));
+            var payment = phone.Do("tap PaymentButton");
+            Assert.Contains("Order #1004: $5.00", payment);
+            Assert.Contains("Payment Completed", phone.Do("open Pay"));
+            phone.Do("tap OK");
+            phone.Do("tap HomeButton");
+            Assert.Contains("255 #LoyaltyPoint", phone.Do("tap Home"));
+            Assert.Contains("#1004", phone.Do("tap View History"));
+        }
+
+        [Fact]
+        public void ADeclinedPaymentShowsPaymentFailed()
+        {
+            using var phone = AtPayment(out var server);
+            Assert.Contains("Payment Failed", phone.Do("open Decline"));
+            Assert.Equal("Pending", server.Data.Orders.Find(o => o.Id == 1004).Status);
+        }
+
+        [Fact]
+        public void ACancelledPaymentReturnsToCheckoutWhereTheOrderCanBeCancelled()
+        {
+            using var phone = AtPayment(out var server);
+            Assert.Contains("(Payment) #PaymentButton", phone.Do("open Cancel"));
+            Assert.Contains("Are you sure you want to cancel your order?", phone.Do("tap CancelButton"));
+            Assert.Contains("Your Order has been cancelled.", phone.Do("tap Yes"));
+            Assert.NotEqual("Pending", server.Data.Orders.Find(o => o.Id == 1004).Status);
+        }
+
+        [Fact]
+        public void LeavingThePaymentPageAsksFirstAndThePendingOrderIsPaidLater()
+        {
+            using var phone = AtPayment(out var server);
+            Assert.Contains("ALERT Payment: Do you really want to leave the payment page?", phone.Do("back"));
+            Assert.Matches(@"\(Home\) #HomeButton\s+Menu\s+1\s", phone.Do("answer Yes"));
+            phone.Do("tap ImageButton");
+            Assert.Contains("Order #1004", phone.Do("tap PaymentButton"));
+            Assert.Contains("Payment Completed", phone.Do("open Pay"));
+            Assert.Equal("Paid", server.Data.Orders.Find(o => o.Id == 1004).Status);
+        }
+
+        [Fact]
+        public void AnEmptiedCartIsNotPlaced()
+        {
+            var server = OrderingTests.XpressServer();
+            using var phone = OrderingTests.LoggedInAtTheMenu(server);
+            phone.Do("tap Food");
+            phone.Do("tap Banana Bread");
+            phone.Do("tap CartButton");
+            phone.Do("tap CheckoutButton");
+            server.Data.Customers.Find(c => c.Id == 1).Cart.Clear();
+            Assert.Contains("ALERT Proceed Order: Cart is empty", phone.Do("tap PaymentButton"));
+            Assert.Null(server.Data.Orders.Find(o => o.Id == 1004));
+        }
+    }
+}
