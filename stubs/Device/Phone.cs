@@ -205,7 +205,8 @@ namespace talreZa.Commerce.Device
                 case SfCalendar calendar:
                     return $"CALENDAR {calendar.SelectedDate:dd/MM/yyyy}{Id(element)}";
                 case SfPicker picker:
-                    return picker.IsOpen ? "PICKER" + Id(element) : null;
+                    return picker.IsOpen ? "PICKER" + Id(element) + string.Concat((picker.ItemsSource as System.Collections.IEnumerable)?.Cast<object>()
+                        .Select(c => " [" + (c is System.Collections.IEnumerable column && !(c is string) ? string.Join(" ", column.Cast<object>()) : c) + "]") ?? Enumerable.Empty<string>()) : null;
                 case WebView web:
                     var html = Html(web);
                     return html == null ? null : "WEB " + Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(Regex.Replace(html, "<(style|script)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase), "<img[^>]*src=[\"']([^\"']*)[^>]*>", " [image $1] ", RegexOptions.IgnoreCase), "<[^>]+>", " ")), @"\s+", " ").Trim()
