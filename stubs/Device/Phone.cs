@@ -209,8 +209,7 @@ namespace talreZa.Commerce.Device
                         .Select(c => " [" + (c is System.Collections.IEnumerable column && !(c is string) ? string.Join(" ", column.Cast<object>()) : c) + "]") ?? Enumerable.Empty<string>()) : null;
                 case WebView web:
                     var html = Html(web);
-                    return html == null ? null : "WEB " + Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(Regex.Replace(html, "<(style|script)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase), "<img[^>]*src=[\"']([^\"']*)[^>]*>", " [image $1] ", RegexOptions.IgnoreCase), "<[^>]+>", " ")), @"\s+", " ").Trim()
-                        + string.Concat(Links(html).Select(l => $" <{l.Text} -> {l.Href}>"));
+                    return html == null ? null : "WEB " + PlainText(html) + string.Concat(Links(html).Select(l => $" <{l.Text} -> {l.Href}>"));
                 default:
                     return null;
             }
@@ -403,6 +402,15 @@ namespace talreZa.Commerce.Device
                 return page;
             }
             return (web.Source as HtmlWebViewSource)?.Html;
+        }
+
+        // The page as a reader sees it: no styles or scripts, images by their address, tags dropped, spaces collapsed.
+        private static string PlainText(string html)
+        {
+            var text = Regex.Replace(html, "<(style|script)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<img[^>]*src=[\"']([^\"']*)[^>]*>", " [image $1] ", RegexOptions.IgnoreCase);
+            text = WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]+>", " "));
+            return Regex.Replace(text, @"\s+", " ").Trim();
         }
 
         private static IEnumerable<(string Text, string Href)> Links(string html)

@@ -6,7 +6,7 @@ namespace talreZa.Commerce.Mobile.App.Tests
 {
     public class CheckoutTests
     {
-        private static PhoneSession AtPayment(out Server.ServerHost server)
+        private static PhoneSession AtCheckout(out Server.ServerHost server)
         {
             server = OrderingTests.XpressServer();
             var phone = OrderingTests.LoggedInAtTheMenu(server);
@@ -14,6 +14,12 @@ namespace talreZa.Commerce.Mobile.App.Tests
             phone.Do("tap Banana Bread");
             phone.Do("tap CartButton");
             phone.Do("tap CheckoutButton");
+            return phone;
+        }
+
+        private static PhoneSession AtPayment(out Server.ServerHost server)
+        {
+            var phone = AtCheckout(out server);
             phone.Do("tap PaymentButton");
             return phone;
         }
@@ -21,12 +27,8 @@ namespace talreZa.Commerce.Mobile.App.Tests
         [Fact]
         public void PicksAPickupTimeRefusesAClosedDayAndPays()
         {
-            var server = OrderingTests.XpressServer();
-            using var phone = OrderingTests.LoggedInAtTheMenu(server);
-            phone.Do("tap Food");
-            phone.Do("tap Banana Bread");
-            phone.Do("tap CartButton");
-            var checkout = phone.Do("tap CheckoutButton");
+            using var phone = AtCheckout(out _);
+            var checkout = phone.Screen;
             Assert.Contains("CALENDAR", checkout);
             var sunday = DateTime.Today.AddDays(((int)DayOfWeek.Sunday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 7);
             Assert.Contains("date refused", phone.Do($"enter pickupDate {sunday:yyyy-MM-dd}"));
@@ -74,12 +76,7 @@ namespace talreZa.Commerce.Mobile.App.Tests
         [Fact]
         public void AnEmptiedCartIsNotPlaced()
         {
-            var server = OrderingTests.XpressServer();
-            using var phone = OrderingTests.LoggedInAtTheMenu(server);
-            phone.Do("tap Food");
-            phone.Do("tap Banana Bread");
-            phone.Do("tap CartButton");
-            phone.Do("tap CheckoutButton");
+            using var phone = AtCheckout(out var server);
             server.Data.Customers.Find(c => c.Id == 1).Cart.Clear();
             Assert.Contains("ALERT Proceed Order: Cart is empty", phone.Do("tap PaymentButton"));
             Assert.Null(server.Data.Orders.Find(o => o.Id == 1004));

@@ -26,7 +26,6 @@ namespace talreZa.Commerce.Mobile.App.Tests
             start.Environment["TALREZA_API_URL"] = server.BaseUrl;
             start.Environment["TALREZA_DATA_DIR"] = DataDir;
             _process = Process.Start(start);
-            _process.ErrorDataReceived += (s, e) => { };
             _process.BeginErrorReadLine();
             Screen = Read();
         }
