@@ -13,6 +13,7 @@ namespace talreZa.Commerce.Mobile.App.Tests
         [InlineData("14/03/2031 10:07", "14/03/2031", "10:30")]
         [InlineData("16/03/2031 10:07", "17/03/2031", "07:15")]
         [InlineData("14/03/2031 21:10", "15/03/2031", "07:15")]
+        [InlineData("14/03/2031 05:00", "14/03/2031", "07:15")]
         public async Task PickupIsTheNextIncrementAfterPreparationWithinTradingHoursOnAnOpenDay(string serverTime, string date, string time)
         {
             Xamarin.Essentials.FileSystem.AppDataDirectory = Path.Combine(Path.GetTempPath(), "talreza-tests", Guid.NewGuid().ToString("N"));
@@ -29,6 +30,7 @@ namespace talreZa.Commerce.Mobile.App.Tests
                 StoreOpenDays = new StoreOpenDays { Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true }
             };
             await checkout.SetPickup();
+            await checkout.SetPickupTime();
             Assert.Equal(date, checkout.ShippingOption.PickupDate.ToString("dd/MM/yyyy"));
             Assert.Equal(time, checkout.ShippingOption.PickupTime);
             Assert.Contains(checkout.DisabledDates, d => d.Date == new DateTime(2031, 3, 23));

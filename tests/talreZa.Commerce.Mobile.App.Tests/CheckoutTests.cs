@@ -6,9 +6,10 @@ namespace talreZa.Commerce.Mobile.App.Tests
 {
     public class CheckoutTests
     {
-        private static PhoneSession AtCheckout(out Server.ServerHost server)
+        private static PhoneSession AtCheckout(out Server.ServerHost server, DateTime? now = null)
         {
             server = OrderingTests.XpressServer();
+            server.Data.Now = now;
             var phone = OrderingTests.LoggedInAtTheMenu(server);
             phone.Do("tap Food");
             phone.Do("tap Banana Bread");
@@ -29,7 +30,7 @@ namespace talreZa.Commerce.Mobile.App.Tests
         {
             using var phone = AtCheckout(out _);
             var checkout = phone.Screen;
-            Assert.Contains("CALENDAR", checkout);
+            Assert.Contains("CALENDAR", phone.Do("tap PickupDateButton"));
             var sunday = DateTime.Today.AddDays(((int)DayOfWeek.Sunday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 7);
             Assert.Contains("date refused", phone.Do($"enter pickupDate {sunday:yyyy-MM-dd}"));
             var time = Regex.Match(checkout, @"\((\d\d):(\d\d)");
@@ -41,6 +42,20 @@ namespace talreZa.Commerce.Mobile.App.Tests
             phone.Do("tap HomeButton");
             Assert.Contains("255 #LoyaltyPoint", phone.Do("tap Home"));
             Assert.Contains("#1004", phone.Do("tap View History"));
+        }
+
+        [Fact]
+        public void BeforeOpeningOffersOpeningTimesAndChangesTheDateOnlyWhenConfirmed()
+        {
+            using var phone = AtCheckout(out _, new DateTime(2026, 12, 14, 5, 0, 0));
+            Assert.Contains("(07:15 AM) #TimePickup", phone.Screen);
+            phone.Do("tap PickupDateButton");
+            phone.Do("enter pickupDate 2026-12-16");
+            Assert.Contains("16/12/2026 07:15 #PickupDateTime", phone.Do("tap OK"));
+            Assert.Contains("PICKER #pickupTime [07 08", phone.Do("tap TimePickup"));
+            phone.Do("tap PickupDateButton");
+            phone.Do("enter pickupDate 2026-12-17");
+            Assert.Matches(@"\(16/12/2026\) #PickupDateButton[\s\S]*16/12/2026 07:15 #PickupDateTime", phone.Do("tap Cancel"));
         }
 
         [Fact]
