@@ -77,11 +77,18 @@ namespace talreZa.Commerce.Mobile.App.Tests
         }
 
         [Fact]
-        public void LeavingThePaymentPageAsksFirstAndThePendingOrderIsPaidLater()
+        public void LeavingThePaymentPageAsksFirstAndThePendingOrderIsPaidAfterARestart()
         {
-            using var phone = AtPayment(out var server);
-            Assert.Contains("ALERT Payment: Do you really want to leave the payment page?", phone.Do("back"));
-            Assert.Matches(@"\(Home\) #HomeButton\s+Menu\s+1\s", phone.Do("answer Yes"));
+            Server.ServerHost server;
+            string dataDir;
+            using (var before = AtPayment(out server))
+            {
+                dataDir = before.DataDir;
+                Assert.Contains("ALERT Payment: Do you really want to leave the payment page?", before.Do("back"));
+                Assert.Matches(@"\(Home\) #HomeButton\s+Menu\s+1\s", before.Do("answer Yes"));
+            }
+            using var phone = new PhoneSession(server, dataDir);
+            Assert.Matches(@"Menu\s+1\s+\$5\.00", phone.Do("tap Order"));
             phone.Do("tap ImageButton");
             Assert.Contains("Order #1004", phone.Do("tap PaymentButton"));
             Assert.Contains("Payment Completed", phone.Do("open Pay"));

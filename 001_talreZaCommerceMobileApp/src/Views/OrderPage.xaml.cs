@@ -26,9 +26,9 @@ namespace talreZa.Commerce.Mobile.App.Views
             Thickness inset = DependencyService.Get<IPlatformMethods>().GetSafeAreaInset();
             viewModel.SafeAreaTop = Convert.ToInt32(inset.Top);
 
+            await viewModel.ReloadCartIcon(true);
             await viewModel.InitializeCatalogModel();
             await catalog.LoadCatalog();
-            await viewModel.ReloadCartIcon(true);
 
             viewModel.CartView = cart;
 
