@@ -20,6 +20,19 @@ namespace talreZa.Commerce.Mobile.App.Tests
         }
 
         [Fact]
+        public void TheNextCustomerToLogInGetsTheirOwnBarcode()
+        {
+            var server = PhoneSession.StartServer();
+            using var phone = new PhoneSession(server);
+            AccountTests.LogIn(phone, "Jane", "Citizen", "0412345678", "1234");
+            phone.Do("tap Settings");
+            phone.Do("tap ButtonForceLogout");
+            AccountTests.LogIn(phone, "John", "Smith", "0498765432", "5678");
+            Assert.Contains("John Smith", phone.Screen);
+            Assert.Contains("BARCODE 2", phone.Screen);
+        }
+
+        [Fact]
         public void RefusesAnInvalidShopUrl()
         {
             var server = PhoneSession.StartServer(s => s["ShopOnlineUrl"] = "shop.talreza");

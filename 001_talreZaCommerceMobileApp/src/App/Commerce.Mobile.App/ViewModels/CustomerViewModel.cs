@@ -527,6 +527,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                 if (user != null)
                 {
                     CustomerFullName = textInfo.ToTitleCase(user.FirstName) + " " + textInfo.ToTitleCase(user.LastName);
+                    BarcodeText = Settings.UserId;
 
                     if (loyalty == null)
                     {
