@@ -594,7 +594,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             var interval = Settings.PickupTimeIncrement;
                         
-            if ((!string.IsNullOrEmpty(Settings.StartTradingTime) && ServerCurrentTime.TimeOfDay < ParseTime(Settings.StartTradingTime)) || !todaySelected)
+            if ((!string.IsNullOrEmpty(Settings.StartTradingTime) && ServerCurrentTime.TimeOfDay < new TimeSpan(startHours, startMinutes, 0)) || !todaySelected)
             {
                 selectedHours = startHours;
                 selectedMinutes = startMinutes;
