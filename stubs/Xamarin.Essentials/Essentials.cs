@@ -105,9 +105,12 @@ namespace Xamarin.Essentials
 
     public static class Platform
     {
-        // Essentials keeps no activity state and requests no permissions of its own here.
+        // Essentials keeps the activity it was started with and requests no permissions of its own here.
+        public static Activity CurrentActivity { get; private set; }
+
         public static void Init(Activity activity, Bundle bundle)
         {
+            CurrentActivity = activity;
         }
 
         public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)

@@ -58,7 +58,7 @@ namespace talreZa.Commerce.Mobile.App.Droid
 
         public void CloseApp()
         {
-            Activity.Current?.Finish();
+            Platform.CurrentActivity?.Finish();
         }
 
         public void DisableScrolling(SfListView listView)
@@ -68,7 +68,7 @@ namespace talreZa.Commerce.Mobile.App.Droid
 
         public void LockLandscape(bool isLocked)
         {
-            Activity.Current.RequestedOrientation = isLocked ? ScreenOrientation.Landscape : ScreenOrientation.Portrait;
+            Platform.CurrentActivity.RequestedOrientation = isLocked ? ScreenOrientation.Landscape : ScreenOrientation.Portrait;
         }
 
         #endregion Methods

@@ -46,11 +46,6 @@ namespace talreZa.Commerce.Mobile.App.Droid
             var metrics = Resources.DisplayMetrics;
             var width = metrics.WidthPixels;
             var height = metrics.HeightPixels;
-            // for testing
-            width = 1440;
-            height = 3040;
-            metrics.Ydpi = 537;
-            metrics.Xdpi = 537;
             var heightInch = height / metrics.Ydpi;
             var widthInch = width / metrics.Xdpi;
 
