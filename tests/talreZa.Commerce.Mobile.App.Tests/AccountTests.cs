@@ -111,6 +111,11 @@ namespace talreZa.Commerce.Mobile.App.Tests
             phone.Do("answer OK");
             Assert.Contains("Your PIN has been sent to your mobile number.", phone.Do("tap Forgot your PIN"));
             Assert.Equal("5678", LastPin(server, "0498765432"));
+            phone.Do("answer OK");
+            server.StopAsync().Wait();
+            phone.Do("enter PINCode 1111");
+            Assert.Contains("ALERT Single Result Server call", phone.Do("tap SubmitButton"));
+            Assert.Contains("ALERT Authentication PIN", phone.Do("answer OK"));
         }
     }
 }

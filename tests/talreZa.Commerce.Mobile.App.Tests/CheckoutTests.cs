@@ -6,10 +6,11 @@ namespace talreZa.Commerce.Mobile.App.Tests
 {
     public class CheckoutTests
     {
-        private static PhoneSession AtCheckout(out Server.ServerHost server, DateTime? now = null)
+        private static PhoneSession AtCheckout(out Server.ServerHost server, DateTime? now = null, Action<Server.ServerHost> setup = null)
         {
             server = OrderingTests.XpressServer();
             server.Data.Now = now;
+            setup?.Invoke(server);
             var phone = OrderingTests.LoggedInAtTheMenu(server);
             phone.Do("tap Food");
             phone.Do("tap Banana Bread");
@@ -56,6 +57,37 @@ namespace talreZa.Commerce.Mobile.App.Tests
             phone.Do("tap PickupDateButton");
             phone.Do("enter pickupDate 2026-12-17");
             Assert.Matches(@"\(16/12/2026\) #PickupDateButton[\s\S]*16/12/2026 07:15 #PickupDateTime", phone.Do("tap Cancel"));
+        }
+
+        [Fact]
+        public void TotalsEachLineOfTheSameProductAtCheckout()
+        {
+            using var phone = AtCheckout(out _, setup: s => s.Data.Customers[0].Cart.AddRange(new[]
+            {
+                new Server.Line { Id = 101, ProductId = 3, Quantity = 1, Condiments = { 12 } },
+                new Server.Line { Id = 102, ProductId = 3, Quantity = 2, Condiments = { 13 } }
+            }));
+            Assert.Contains("Total\n$20.10", phone.Screen.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void AfterTheLastPickupHourTodayAnotherDayIsChosen()
+        {
+            using var phone = AtCheckout(out _, new DateTime(2026, 12, 14, 19, 50, 0), s => s.Data.Settings["PickupTimeAdditional"] = 60);
+            Assert.Contains("ALERT Checkout Error - Set PickupTime", phone.Screen);
+            phone.Do("answer OK");
+            phone.Do("tap PickupDateButton");
+            phone.Do("enter pickupDate 2026-12-15");
+            Assert.Contains("15/12/2026 08:15 #PickupDateTime", phone.Do("tap OK"));
+        }
+
+        [Fact]
+        public void AnUnreachableServerLeavesNoSpinnerWhenPlacingTheOrder()
+        {
+            using var phone = AtCheckout(out var server);
+            server.StopAsync().Wait();
+            Assert.Contains("ALERT Server call", phone.Do("tap PaymentButton"));
+            Assert.DoesNotContain("POPUP #indicator", phone.Do("answer OK"));
         }
 
         [Fact]

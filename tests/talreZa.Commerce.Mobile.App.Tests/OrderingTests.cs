@@ -61,6 +61,7 @@ namespace talreZa.Commerce.Mobile.App.Tests
             Assert.Contains("[2] #Quantity", cart);
             Assert.Contains("Flat White Large #ProductName", cart);
             Assert.Contains("$13.60 #ItemTotal", cart);
+            Assert.Matches(@"Flat White Large\s+\$5\.50\s+\[x\]", phone.Do("tap Flat White Large"));
         }
 
         [Fact]

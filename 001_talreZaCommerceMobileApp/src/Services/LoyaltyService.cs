@@ -43,10 +43,15 @@ namespace talreZa.Commerce.Mobile.App.Services
                     {
                         result = res.Data;
                     }
+                    else if (res != null && res.ResultStatus.StatusCode == StatusCode.Error)
+                    {
+                        throw new Exception(res.ResultStatus.Message);
+                    }
                 }
             }
             catch (Exception exc)
             {
+                throw;
             }
 
             return result;

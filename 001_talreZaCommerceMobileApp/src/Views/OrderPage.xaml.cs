@@ -7,7 +7,6 @@ using talreZa.Commerce.Mobile.App.Services;
 
 namespace talreZa.Commerce.Mobile.App.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderPage : ContentPage
     {
         WebView browser;

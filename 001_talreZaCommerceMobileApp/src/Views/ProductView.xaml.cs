@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace talreZa.Commerce.Mobile.App.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductView : ContentView
     {
         private ViewCell LoadSelectedProductItemTemplate()

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace talreZa.Commerce.Mobile.App.Views
 {
-  [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class SettingsView : ContentView
   {
   }

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace talreZa.Commerce.Mobile.App.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainTabbedPage : ContentPage
     {
         public MainTabbedPage()

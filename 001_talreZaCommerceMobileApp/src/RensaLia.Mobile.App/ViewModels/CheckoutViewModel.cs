@@ -642,7 +642,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                 selectedMinutes = selectedMinutes - 60;
             }
 
-            for (var i = selectedHours; i <= 24; i++)
+            for (var i = selectedHours; i < 24; i++)
             {
                 if (!string.IsNullOrEmpty(Settings.EndTradingTime) && i > endHours)
                 {
@@ -720,6 +720,12 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
             InitialAvailableMinute.Clear();
             InitialAvailableMinute.AddRange(lstMinute);
 
+            if (lstHour.Count == 0)
+            {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Checkout Error - Set PickupTime", "There is no pickup time left on this date. Please choose another date.", "OK");
+                return;
+            }
+
             ShippingOption.PickupTime = lstHour.First() + ":" + lstMinute.First();
             var actualPickupTime = lstHour.First() + ":" + lstMinute.First();
             int hour = 0;
@@ -769,7 +775,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                             break;
                         }
 
-                        allowedDate = GetNextAllowedDate(allowedDate);
+                        return GetNextAllowedDate(allowedDate);
                     }
                 }
             }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Internals;
 
 namespace talreZa.Commerce.Mobile.App.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransactionHistoryView : ContentView
     {
         private DataTemplate CreateReceiptPopupHeaderTemplate()

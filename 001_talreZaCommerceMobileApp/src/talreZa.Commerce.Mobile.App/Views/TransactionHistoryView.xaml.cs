@@ -17,7 +17,6 @@ namespace talreZa.Commerce.Mobile.App.Views
     /// <summary>
     /// Transaction history screen
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransactionHistoryView : ContentView
     {
         #region Variables

@@ -239,7 +239,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                 {
 
 
-                    foreach (var user in users)
+                    foreach (var user in users.OrderByDescending(x => x.IsLogin))
                     {
                         if (user.IsLogin == true)
                         {
@@ -247,7 +247,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                             Settings.UserId = string.Empty;
                             Settings.IsLoggedIn = false;
                         }
-                        else
+                        else if (!Settings.IsLoggedIn)
                         {
                             user.IsLogin = true;
                             Settings.UserId = user.CustomerId;

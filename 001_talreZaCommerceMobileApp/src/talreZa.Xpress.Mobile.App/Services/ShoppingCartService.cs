@@ -79,7 +79,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                 {
                     result = new ShoppingCart() { StatusCode = StatusCode.Forbidden };
                 }
-                if (response.Data != null)
+                else if (response.Data != null)
                 {
                     result = response.Data.FirstOrDefault();
                 }
@@ -131,7 +131,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                     result = new List<Order>();
                     result.Add(new Order() { StatusCode = response.ResultStatus.StatusCode });
                 }
-                if (response.Data != null)
+                else if (response.Data != null)
                 {
                     result = response.Data;
                 }

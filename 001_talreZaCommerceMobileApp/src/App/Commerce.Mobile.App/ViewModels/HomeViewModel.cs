@@ -59,9 +59,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                 if (App.TabContents.ContainsKey("LoyaltyBenefit"))
                 {
                    await ((LoyaltyBenefitView)App.TabContents["LoyaltyBenefit"]).UpdateLoyaltyBenefit();
+                   await ((MainTabbedPage)((NavigationPage)Application.Current.MainPage).CurrentPage).ChangeTabAsync("Home", App.TabContents["LoyaltyBenefit"]);
                 }
-
-                await ((MainTabbedPage)((NavigationPage)Application.Current.MainPage).CurrentPage).ChangeTabAsync("Home", App.TabContents["LoyaltyBenefit"]);
             });
 
             

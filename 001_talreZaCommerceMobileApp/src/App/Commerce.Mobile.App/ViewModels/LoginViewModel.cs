@@ -124,7 +124,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             set
             {
-                SetProperty(ref _verifiedUser, value, "UniqueUser", () =>
+                SetProperty(ref _verifiedUser, value, nameof(VerifiedUser), () =>
                 {
                     OnUserVerified();
                 });

@@ -151,7 +151,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                             }
                         }
                     }
-                    else
+                    else if (status != null)
                     {
                         IsBusy = false;
                         await Application.Current.MainPage.DisplayAlert("Authentication PIN", status.Message, "OK");

@@ -107,7 +107,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                         if (!Settings.StoreClosed)
                         {
-                            Device.BeginInvokeOnMainThread(async () => { await LoadOrderPage(); });
+                            Device.BeginInvokeOnMainThread(async () => { await LoadOrderPage(); IsLoading = false; });
                         }
                         else
                         {

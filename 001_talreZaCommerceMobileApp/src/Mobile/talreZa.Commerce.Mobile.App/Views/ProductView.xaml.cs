@@ -76,11 +76,15 @@ namespace talreZa.Commerce.Mobile.App.Views
             try
             {
                 if (Convert.ToDouble(quantity.Value) < Convert.ToDouble(quantity.Minimum))
+                {
                     quantity.Value = quantity.Minimum;
+                    return;
+                }
             }
             catch
             {
                 quantity.Value = quantity.Minimum;
+                return;
             }
             Device.InvokeOnMainThreadAsync(() =>
             {

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace talreZa.Commerce.Mobile.App.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingsView : ContentView
 	{
 		private DataTemplate CreateClearDataHeaderTemplate()

@@ -99,7 +99,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
         public UniqueUser VerifiedUser
         {
             get => _verifiedUser;
-            set => SetProperty(ref _verifiedUser, value, "UniqueUser", () => OnUserVerified());
+            set => SetProperty(ref _verifiedUser, value, nameof(VerifiedUser), () => OnUserVerified());
         }
 
         private void InitializeCommands()
@@ -174,11 +174,13 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
             catch (OperationCanceledException ocEx)
             {
                 _ = ocEx;
+                IsBusy = false;
                 await App.Current.MainPage.DisplayAlert("Registration", "Registration timeout, please try again later", "OK");
             }
             catch (Exception ex)
             {
                 _ = ex;
+                IsBusy = false;
                 await App.Current.MainPage.DisplayAlert("Registration", "You have internet outage issue, please try again later or fix the connection problem", "OK");
             }
         }

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace talreZa.Commerce.Mobile.App.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductView : ContentView
     {
         private ProductView productDetailView;

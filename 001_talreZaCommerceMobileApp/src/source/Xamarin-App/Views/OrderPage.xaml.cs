@@ -5,7 +5,6 @@ namespace talreZa.Commerce.Mobile.App.Views
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderPage : ContentPage
     {
     }

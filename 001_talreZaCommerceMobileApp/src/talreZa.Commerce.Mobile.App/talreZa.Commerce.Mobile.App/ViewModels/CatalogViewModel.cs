@@ -83,9 +83,9 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                     IsCatalogHasNoItem = true;
                     IsCatalogHasItem = false;
                 }
-                IsBusy = false;
-                IsDisplayCatalogList = IsCatalogHasItem && !IsBusy;
             }
+            IsBusy = false;
+            IsDisplayCatalogList = IsCatalogHasItem && !IsBusy;
             if (CatalogLoaded)
             {
                 CatalogOpacity = 1;

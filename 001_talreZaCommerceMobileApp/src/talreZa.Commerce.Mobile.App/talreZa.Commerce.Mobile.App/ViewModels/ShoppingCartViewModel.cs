@@ -211,6 +211,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 			}
 			ReloadCart = false;
 			await ExecuteDeleteItemCommand(cartItem.ID.ToString());
+			if (CartItems.Any(x => x.ID == cartItem.ID)) return;
 
 			MessagingCenter.Send(this, "UpdateCartItem", item);
 		}

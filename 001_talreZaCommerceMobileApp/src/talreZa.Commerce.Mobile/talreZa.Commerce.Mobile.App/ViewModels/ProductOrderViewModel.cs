@@ -583,7 +583,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                                     IsChargeable = condiment.IsChargeable,
                                     PLUId = condiment.PLUID,
                                     PriceCaption = condiment.Price > 0.0m ? "$" + string.Format("{0:0.00}", condiment.Price) : "",
-                                    Price = condiment.Price
+                                    Price = condiment.Price,
+                                    Selected = item.SelectedCondiment.Any(x => x.CondimentGroupId == itemLoop.CondimentGroupID.ToString() && x.CondimentID == condiment.CondimentID)
                                 };
 
                                 dataList.Add(condimentItem);
@@ -742,6 +743,9 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                         SelectedItemIndex -= 1;
                 }
 
+                if (SelectedItemIndex < 0)
+                    return;
+
                 //// Deselect other items
                 foreach (var item in Items)
                 {
@@ -779,6 +783,9 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                     SelectedItemIndex -= 1;
             }
 
+            if (SelectedItemIndex < 0)
+                return;
+
             //// Deselect other items
             foreach (var item in Items)
             {
@@ -799,7 +806,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
         private void CondimentChanged(Item item)
         {
-            item.SelectedCondiment = new ObservableRangeCollection<CondimentItem>();
+            item.SelectedCondiment = item.SelectedCondiment ?? new ObservableRangeCollection<CondimentItem>();
 
             var dataList = new ObservableRangeCollection<CondimentGroupViewModel>();
             IsCondimentExist = item.CondimentGroups != null && item.CondimentGroups.Count > 0;
@@ -812,6 +819,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                     {
                         CondimentGroupViewModel condimentItem = new CondimentGroupViewModel
                         {
+                            UID = condiment.UID,
                             CondimentGroupID = itemLoop.CondimentGroupID,
                             IsMultiple = itemLoop.IsMultipleOption,
                             Description = itemLoop.Description,
@@ -820,7 +828,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                             IsChargeable = condiment.IsChargeable,
                             PLUId = condiment.PLUID,
                             PriceCaption = condiment.Price > 0.0m ? "$" + string.Format("{0:0.00}", condiment.Price) : "",
-                            Price = condiment.Price
+                            Price = condiment.Price,
+                            Selected = item.SelectedCondiment.Any(x => x.CondimentGroupId == itemLoop.CondimentGroupID.ToString() && x.CondimentID == condiment.CondimentID)
                         };
 
                         dataList.Add(condimentItem);

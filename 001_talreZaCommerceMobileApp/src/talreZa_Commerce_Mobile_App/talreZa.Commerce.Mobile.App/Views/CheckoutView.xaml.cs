@@ -204,7 +204,7 @@ namespace talreZa.Commerce.Mobile.App.Views
                                     firstsecondSelected as ObservableRangeCollection<string>;
                                 int selectedIndex = currentCollection.IndexOf(selectedHour.ToString());
                                 isFirstHour = selectedIndex == 0;
-                                isLastHour = selectedIndex == (currentCollection.Count - 1);
+                                isLastHour = selectedIndex == (currentCollection.Count - 1) && !String.IsNullOrEmpty(Settings.EndTradingTime);
                             }
                         }
                     }

@@ -798,7 +798,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             var cart = await _shoppingCartService.GetShoppingCart(CustomerId);
 
-            if (cart.ShoppingCartItems != null && cart.ShoppingCartItems.Count > 0)
+            if (cart?.ShoppingCartItems != null)
             {
                 ShoppingCartViewModel.CartItems = new ObservableCollection<CartItemModel>();
                 foreach (var item in cart.ShoppingCartItems)
@@ -1242,7 +1242,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
             int.TryParse(item.Id, out prodId);
 
             var products = await ProductService.Instance.GetProductDetail(prodId);
-            products = products.OrderBy(x => x.OriginalPrice).ToList();
+            products = products?.OrderBy(x => x.OriginalPrice).ToList();
 
             if (products != null && products.Count > 0)
             {
@@ -1261,7 +1261,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                             quantity = item.Quantity;
                         }
 
-                        selected = item.Selected;
+                        selected = selected && item.Selected;
                     }
 
                     var itm2 = new Item()
@@ -1624,6 +1624,10 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                                         await SetViewState(OrderViewState.PaymentView);
                                     }
+                                    else
+                                    {
+                                        IsLoading = false;
+                                    }
                                 }
                                 else
                                 {
@@ -1973,6 +1977,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
             }
             catch (Exception)
             {
+                await Application.Current.MainPage.DisplayAlert("Add to Cart", "Failed to add item to cart. Exception Occurred", "OK");
             }
             IsLoading = false;
         }
@@ -2014,6 +2019,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                 await Application.Current.MainPage.DisplayAlert("Login Required", "Your session has expired. Please re-login.", "OK");
                 await SettingsService.Instance.HandleForceLogout();
                 await NavigateToHome(true);
+                IsBusy = false;
                 return;
             }
             else if (cart != null && cart.ShoppingCartItems != null && cart.ShoppingCartItems.Count > 0)
@@ -2254,10 +2260,10 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                     decimal itemTotal = 0;
                     foreach (var item in ShoppingCartViewModel.CartItems)
                     {
-                        if (!tmpProducts.Any(x => x == item.ProductId))
+                        if (!tmpProducts.Any(x => x == item.ID.ToString()))
                         {
                             decimal itemCondimentTotal = 0;
-                            var tmpItems = ShoppingCartViewModel.CartItems.Where(x => x.ProductId == item.ProductId).ToList();
+                            var tmpItems = ShoppingCartViewModel.CartItems.Where(x => x.ID == item.ID).ToList();
                             if (tmpItems != null && tmpItems.Count > 0)
                             {
                                 foreach (var tmpItem in tmpItems)
@@ -2273,7 +2279,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                             }
 
                             itemTotal += ((decimal)item.Quantity * (item.Price + itemCondimentTotal)); //update with condiment
-                            tmpProducts.Add(item.ProductId);
+                            tmpProducts.Add(item.ID.ToString());
                         }
                     }
 

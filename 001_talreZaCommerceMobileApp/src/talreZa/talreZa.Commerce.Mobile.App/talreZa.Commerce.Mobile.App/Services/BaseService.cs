@@ -29,7 +29,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                     }
                         
                     client.BaseAddress = new Uri(App.BaseAPIServiceUrl);
-                    var response = await client.GetAsync(serviceUri);
+                    using var response = await client.GetAsync(serviceUri);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -43,12 +43,15 @@ namespace talreZa.Commerce.Mobile.App.Services
                 }
                 catch (HttpRequestException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 catch (TaskCanceledException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 catch (Exception e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 finally
                 {
@@ -73,7 +76,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                     }
                         
                     client.BaseAddress = new Uri(App.BaseAPIServiceUrl);
-                    var response = await client.GetAsync(serviceUri);
+                    using var response = await client.GetAsync(serviceUri);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -87,12 +90,15 @@ namespace talreZa.Commerce.Mobile.App.Services
                 }
                 catch (HttpRequestException e)
                 {
+                    return null;
                 }
                 catch (TaskCanceledException e)
                 {
+                    return null;
                 }
                 catch (Exception e)
                 {
+                    return null;
                 }
                 finally
                 {
@@ -120,7 +126,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                         
                     var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
                     client.BaseAddress = new Uri(App.BaseAPIServiceUrl);
-                    var response = await client.PostAsync(serviceUri, content);
+                    using var response = await client.PostAsync(serviceUri, content);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -133,13 +139,16 @@ namespace talreZa.Commerce.Mobile.App.Services
                 }
                 catch (HttpRequestException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Server call", "You have internet outage issue, please try again later or fix the connection problem", "OK");
                 }
                 catch (TaskCanceledException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 catch (Exception e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 finally
                 { }
@@ -161,7 +170,7 @@ namespace talreZa.Commerce.Mobile.App.Services
 
                     var content = new FormUrlEncodedContent(data);
                     client.BaseAddress = new Uri(App.BaseAPIServiceUrl);                    
-                    var response = await client.PostAsync(serviceUri, content);
+                    using var response = await client.PostAsync(serviceUri, content);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -174,13 +183,16 @@ namespace talreZa.Commerce.Mobile.App.Services
                 }
                 catch (HttpRequestException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Server call", "You have internet outage issue, please try again later or fix the connection problem", "OK");
                 }
                 catch (TaskCanceledException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 catch (Exception e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 finally
                 { }
@@ -202,7 +214,7 @@ namespace talreZa.Commerce.Mobile.App.Services
 
                     var content = new StringContent(data);
                     client.BaseAddress = new Uri(App.BaseAPIServiceUrl);
-                    var response = await client.PostAsync(string.Format("{0}?{1}", serviceUri, data), content);
+                    using var response = await client.PostAsync(string.Format("{0}?{1}", serviceUri, data), content);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -215,13 +227,16 @@ namespace talreZa.Commerce.Mobile.App.Services
                 }
                 catch (HttpRequestException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Server call", "You have internet outage issue, please try again later or fix the connection problem", "OK");
                 }
                 catch (TaskCanceledException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 catch (Exception e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 finally
                 { }
@@ -245,7 +260,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                         
                     var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
                     client.BaseAddress = new Uri(App.BaseAPIServiceUrl);
-                    var response = await client.PostAsync(serviceUri, content);
+                    using var response = await client.PostAsync(serviceUri, content);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -262,13 +277,16 @@ namespace talreZa.Commerce.Mobile.App.Services
                 }
                 catch (HttpRequestException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Single Result Server call", "You have internet outage issue, please try again later or fix the connection problem", "OK");
                 }
                 catch (TaskCanceledException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 catch (Exception e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 finally
                 { }
@@ -292,7 +310,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                         
                     client.BaseAddress = new Uri(App.BaseAPIServiceUrl);
 
-                    var response = await client.GetAsync(serviceUri);
+                    using var response = await client.GetAsync(serviceUri);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -318,12 +336,15 @@ namespace talreZa.Commerce.Mobile.App.Services
                 }
                 catch (HttpRequestException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 catch (TaskCanceledException e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 catch (Exception e)
                 {
+                    dataResult.ResultStatus = new ResultStatus { StatusCode = StatusCode.Error, Message = e.Message };
                 }
                 finally
                 { }
