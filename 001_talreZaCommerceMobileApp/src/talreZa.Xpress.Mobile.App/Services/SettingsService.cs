@@ -46,7 +46,7 @@ namespace talreZa.Commerce.Mobile.App.Services
                 using (var client = new HttpClient())
                 {
                     client.BaseAddress = new Uri(App.InitializeAPIServiceUrl);
-                    var response = await client.GetAsync($"/api/initialize/?id={AppInfo.PackageName}");
+                    using var response = await client.GetAsync($"/api/initialize/?id={AppInfo.PackageName}");
                     if (response.IsSuccessStatusCode)
                     {
                         var json = response.Content.ReadAsStringAsync().Result;
@@ -78,7 +78,7 @@ namespace talreZa.Commerce.Mobile.App.Services
             using (var client = new HttpClient())
             {
                 client.BaseAddress = new Uri(App.InitializeAPIServiceUrl);
-                var response = await client.GetAsync($"/api/initialize/?id={AppInfo.PackageName}");
+                using var response = await client.GetAsync($"/api/initialize/?id={AppInfo.PackageName}");
                 if (response.IsSuccessStatusCode)
                 {
                     var json = response.Content.ReadAsStringAsync().Result;

@@ -487,7 +487,6 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
             {
                 try
                 {
-                    IsBusy = true;
                     loyalty = await LoyaltyService.Instance.GetLoyaltyPointAsync(Settings.UserId, "");
                     IsBusy = false;
                 }
