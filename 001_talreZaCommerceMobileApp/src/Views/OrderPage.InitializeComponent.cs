@@ -25,7 +25,7 @@ namespace talreZa.Commerce.Mobile.App.Views
 
         private void InitializeComponent()
         {
-            this.LoadFromXaml(Extensions.GetXamlResource(typeof(OrderPage).Assembly, "src/source/Xamarin-App/Views/OrderPage.xaml"));
+            this.LoadFromXaml(Extensions.GetXamlResource(typeof(OrderPage).Assembly, "src/Views/OrderPage.xaml"));
             BindingContext = new OrderViewModel();
 
             mainOrderGrid = new Grid
