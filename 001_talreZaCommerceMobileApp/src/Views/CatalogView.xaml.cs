@@ -27,9 +27,9 @@ namespace talreZa.Commerce.Mobile.App.Views
                 this.catalog.DataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor()
                 {
                     PropertyName = "CategoryName",
-                    KeySelector = (object obj1) =>
+                    KeySelector = (object obj) =>
                     {
-                        var category = ((obj1 as CategoryViewModel).CategoryName);
+                        var category = ((obj as CategoryViewModel).CategoryName);
                         return category;
                     }
                 });

@@ -6,7 +6,7 @@ using talreZa.Commerce.Mobile.App.Common;
 
 namespace talreZa.Commerce.Mobile.App.Views {
     public partial class CheckoutView : ContentView {
-        private sealed partial class ae {
+        private sealed partial class RecurringPickupItemTemplate {
             internal object[] parentValues;
 
             internal object LoadDataTemplate() {
@@ -50,7 +50,7 @@ namespace talreZa.Commerce.Mobile.App.Views {
                 timeButton.BackgroundColor = Color.Transparent;
                 timeButton.SetBinding(ImageButton.CommandProperty, new Binding("BindingContext.RecurringTimePickupCommand", source: pickupOptions));
                 timeButton.SetBinding(ImageButton.CommandParameterProperty, "Day");
-                timeButton.Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = "talreZa.Commerce.Mobile.App.Icons.time.png" }).ProvideValue(null);
+                timeButton.Source = (ImageSource)new ImageResourceExtension { Source = "talreZa.Commerce.Mobile.App.Icons.time.png" }.ProvideValue(null);
                 grid.Children.Add(timeButton);
 
                 recurringTimePickup.PickerMode = PickerMode.Dialog;

@@ -24,7 +24,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             pickupTime.CancelButtonClicked += this.PickupTime_CancelButtonClicked;
             pickupDate.SelectionChanged += this.PickupDate_SelectionChanged;
             pickupDate.OnMonthCellLoaded += this.PickupDate_OnMonthCellLoaded;
-            recurringPickupOptions.ItemTemplate = new Xamarin.Forms.DataTemplate(new ae { parentValues = new object[] { this } }.LoadDataTemplate);
+            recurringPickupOptions.ItemTemplate = new Xamarin.Forms.DataTemplate(new RecurringPickupItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
         private void PickupDate_OnMonthCellLoaded(object sender, MonthCellLoadedEventArgs e)
@@ -83,8 +83,8 @@ namespace talreZa.Commerce.Mobile.App.Views
                         }
                     }
 
-                    DateTime exitDate = ((CheckoutViewModel)BindingContext).ShippingOption.PickupDate;
-                    DateTime newDate = new DateTime(exitDate.Year, exitDate.Month, exitDate.Day, hour, minute, 0);
+                    DateTime currentDate = ((CheckoutViewModel)BindingContext).ShippingOption.PickupDate;
+                    DateTime newDate = new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, hour, minute, 0);
 
                     ((CheckoutViewModel)BindingContext).ShippingOption.PickupDate = newDate;
                     ((CheckoutViewModel)BindingContext).ShippingOption.PickupTime = String.Format("{0:HH:mm}", newDate);
@@ -106,7 +106,7 @@ namespace talreZa.Commerce.Mobile.App.Views
                 DateTime newSelectedDate = DateTime.Parse(e.NewValue.ToString());
                 ((CheckoutViewModel)BindingContext).PreviousDateSelected = DateTime.Parse(e.OldValue.ToString());
                 ((CheckoutViewModel)BindingContext).ShippingOption.PickupDate = newSelectedDate;
-                var exitDate = ((CheckoutViewModel)BindingContext).ShippingOption.PickupDate;
+                var currentDate = ((CheckoutViewModel)BindingContext).ShippingOption.PickupDate;
                 string newTime = ((CheckoutViewModel)BindingContext).ShippingOption.PickupTime;
 
                 //in case of time is alredy selected we should keep to calculate the date and time
@@ -119,7 +119,7 @@ namespace talreZa.Commerce.Mobile.App.Views
                         Int32 minute = 0;
                         Int32.TryParse(arrayTimeSuggested[0], out hour);
                         Int32.TryParse(arrayTimeSuggested[1], out minute);
-                        DateTime newDate = new DateTime(exitDate.Year, exitDate.Month, exitDate.Day, hour, minute, 0);
+                        DateTime newDate = new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, hour, minute, 0);
                         ((CheckoutViewModel)BindingContext).ShippingOption.PickupDate = newDate;
                     }
                 }
@@ -195,13 +195,13 @@ namespace talreZa.Commerce.Mobile.App.Views
                     if (viewModel.AvailableTime.Count == 2)
                     {
                         viewModel.AvailableTime.RemoveAt(1);
-                        var firstsecondSelected = viewModel.AvailableTime[0];
-                        if (firstsecondSelected != null)
+                        var hourItems = viewModel.AvailableTime[0];
+                        if (hourItems != null)
                         {
-                            if (firstsecondSelected is ObservableRangeCollection<string>)
+                            if (hourItems is ObservableRangeCollection<string>)
                             {
                                 ObservableRangeCollection<string> currentCollection =
-                                    firstsecondSelected as ObservableRangeCollection<string>;
+                                    hourItems as ObservableRangeCollection<string>;
                                 int selectedIndex = currentCollection.IndexOf(selectedHour.ToString());
                                 isFirstHour = selectedIndex == 0;
                                 isLastHour = selectedIndex == (currentCollection.Count - 1) && !String.IsNullOrEmpty(Settings.EndTradingTime);
@@ -213,13 +213,13 @@ namespace talreZa.Commerce.Mobile.App.Views
                     if (!isFirstHour && !isLastHour)
                     {
                         int minute = 0;
-                        bool fistInterval = true;
+                        bool firstInterval = true;
                         while (minute < 60)
                         {
-                            if (fistInterval)
+                            if (firstInterval)
                             {
                                 secondPickerItems.Add("0" + minute.ToString());
-                                fistInterval = false;
+                                firstInterval = false;
                             }
                             else
                             {

@@ -66,21 +66,21 @@ namespace talreZa.Commerce.Mobile.App.Views
                 ShowCloseButton = false
             };
             var warningHeader = new DataTemplate();
-            ((IDataTemplate)warningHeader).LoadTemplate = new bm
+            ((IDataTemplate)warningHeader).LoadTemplate = new WarningHeaderTemplate
             {
                 parentValues = new object[] { warningHeader, warningView, warning, mainOrderGrid, this },
                 root = this
             }.LoadDataTemplate;
             warningView.HeaderTemplate = warningHeader;
             var warningContent = new DataTemplate();
-            ((IDataTemplate)warningContent).LoadTemplate = new bn
+            ((IDataTemplate)warningContent).LoadTemplate = new WarningContentTemplate
             {
                 parentValues = new object[] { warningContent, warningView, warning, mainOrderGrid, this },
                 root = this
             }.LoadDataTemplate;
             warningView.ContentTemplate = warningContent;
             var warningFooter = new DataTemplate();
-            ((IDataTemplate)warningFooter).LoadTemplate = new bo
+            ((IDataTemplate)warningFooter).LoadTemplate = new WarningFooterTemplate
             {
                 parentValues = new object[] { warningFooter, warningView, warning, mainOrderGrid, this },
                 root = this
@@ -103,21 +103,21 @@ namespace talreZa.Commerce.Mobile.App.Views
                 ShowCloseButton = false
             };
             var confirmationHeader = new DataTemplate();
-            ((IDataTemplate)confirmationHeader).LoadTemplate = new bp
+            ((IDataTemplate)confirmationHeader).LoadTemplate = new RemoveCartItemHeaderTemplate
             {
                 parentValues = new object[] { confirmationHeader, confirmationView, removeCartItemConfirmation, mainOrderGrid, this },
                 root = this
             }.LoadDataTemplate;
             confirmationView.HeaderTemplate = confirmationHeader;
             var confirmationContent = new DataTemplate();
-            ((IDataTemplate)confirmationContent).LoadTemplate = new bq
+            ((IDataTemplate)confirmationContent).LoadTemplate = new RemoveCartItemContentTemplate
             {
                 parentValues = new object[] { confirmationContent, confirmationView, removeCartItemConfirmation, mainOrderGrid, this },
                 root = this
             }.LoadDataTemplate;
             confirmationView.ContentTemplate = confirmationContent;
             var confirmationFooter = new DataTemplate();
-            ((IDataTemplate)confirmationFooter).LoadTemplate = new br
+            ((IDataTemplate)confirmationFooter).LoadTemplate = new RemoveCartItemFooterTemplate
             {
                 parentValues = new object[] { confirmationFooter, confirmationView, removeCartItemConfirmation, mainOrderGrid, this },
                 root = this
@@ -130,7 +130,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             indicator = CreateLoadingPopup("IsLoading");
             var indicatorView = CreateLoadingView();
             var indicatorContent = new DataTemplate();
-            ((IDataTemplate)indicatorContent).LoadTemplate = new bs
+            ((IDataTemplate)indicatorContent).LoadTemplate = new LoadingContentTemplate
             {
                 parentValues = new object[] { indicatorContent, indicatorView, indicator, mainOrderGrid, this },
                 root = this
@@ -143,7 +143,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             indicatorCart = CreateLoadingPopup("IsCartLoading");
             var indicatorCartView = CreateLoadingView();
             var indicatorCartContent = new DataTemplate();
-            ((IDataTemplate)indicatorCartContent).LoadTemplate = new bt
+            ((IDataTemplate)indicatorCartContent).LoadTemplate = new CartLoadingContentTemplate
             {
                 parentValues = new object[] { indicatorCartContent, indicatorCartView, indicatorCart, mainOrderGrid, this },
                 root = this
@@ -231,10 +231,10 @@ namespace talreZa.Commerce.Mobile.App.Views
 
             var cartButton = new ImageButton
             {
-                Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension
+                Source = (ImageSource)new ImageResourceExtension
                 {
                     Source = "talreZa.Commerce.Mobile.App.Icons.shoppingcart.png"
-                }).ProvideValue(null),
+                }.ProvideValue(null),
                 Aspect = Aspect.AspectFit,
                 HorizontalOptions = LayoutOptions.Center,
                 WidthRequest = 40,

@@ -57,7 +57,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             return grid;
         }
 
-        private sealed partial class bp
+        private sealed partial class RemoveCartItemHeaderTemplate
         {
             internal object LoadDataTemplate()
             {
@@ -65,7 +65,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             }
         }
 
-        private sealed class bq
+        private sealed class RemoveCartItemContentTemplate
         {
             internal object[] parentValues;
             internal OrderPage root;
@@ -79,7 +79,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             }
         }
 
-        private sealed partial class bm
+        private sealed partial class WarningHeaderTemplate
         {
             internal object[] parentValues;
             internal OrderPage root;
@@ -92,7 +92,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             }
         }
 
-        private sealed class bn
+        private sealed class WarningContentTemplate
         {
             internal object[] parentValues;
             internal OrderPage root;
@@ -100,7 +100,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             internal object LoadDataTemplate() => root.LoadWarningTemplate();
         }
 
-        private sealed class br
+        private sealed class RemoveCartItemFooterTemplate
         {
             internal object[] parentValues;
             internal OrderPage root;
@@ -108,7 +108,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             internal object LoadDataTemplate() => ((DataTemplate)root.Resources["DataTemplate_CartItemDelete"]).CreateContent();
         }
 
-        private sealed class bs
+        private sealed class LoadingContentTemplate
         {
             internal object[] parentValues;
             internal OrderPage root;
@@ -116,7 +116,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             internal object LoadDataTemplate() => ((DataTemplate)root.Resources["LoadDataTemplate"]).CreateContent();
         }
 
-        private sealed class bt
+        private sealed class CartLoadingContentTemplate
         {
             internal object[] parentValues;
             internal OrderPage root;

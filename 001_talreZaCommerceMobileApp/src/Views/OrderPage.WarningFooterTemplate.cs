@@ -6,7 +6,7 @@ namespace talreZa.Commerce.Mobile.App.Views
 {
     public partial class OrderPage : ContentPage
     {
-        private sealed class bo
+        private sealed class WarningFooterTemplate
         {
             internal object[] parentValues;
 
@@ -14,55 +14,39 @@ namespace talreZa.Commerce.Mobile.App.Views
 
             internal object LoadDataTemplate()
             {
-                Grid grid2 = new Grid();
+                Grid grid = new Grid();
 
-                RowDefinition rowDefinition4 = new RowDefinition
-                {
-                    Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("5")
-                };
-                grid2.RowDefinitions.Add(rowDefinition4);
-                RowDefinition rowDefinition3 = new RowDefinition
-                {
-                    Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*")
-                };
-                grid2.RowDefinitions.Add(rowDefinition3);
-                RowDefinition rowDefinition2 = new RowDefinition
-                {
-                    Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("5")
-                };
-                grid2.RowDefinitions.Add(rowDefinition2);
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(5) });
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(5) });
 
-                ColumnDefinition columnDefinition = new ColumnDefinition();
-                columnDefinition.SetBinding(ColumnDefinition.WidthProperty, new Binding("Padding"));
-                grid2.ColumnDefinitions.Add(columnDefinition);
-                ColumnDefinition columnDefinition2 = new ColumnDefinition
-                {
-                    Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*")
-                };
-                grid2.ColumnDefinitions.Add(columnDefinition2);
-                ColumnDefinition columnDefinition3 = new ColumnDefinition();
-                columnDefinition3.SetBinding(ColumnDefinition.WidthProperty, new Binding("Padding"));
-                grid2.ColumnDefinitions.Add(columnDefinition3);
+                ColumnDefinition leftColumn = new ColumnDefinition();
+                leftColumn.SetBinding(ColumnDefinition.WidthProperty, new Binding("Padding"));
+                grid.ColumnDefinitions.Add(leftColumn);
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                ColumnDefinition rightColumn = new ColumnDefinition();
+                rightColumn.SetBinding(ColumnDefinition.WidthProperty, new Binding("Padding"));
+                grid.ColumnDefinitions.Add(rightColumn);
 
-                StackLayout stackLayout = new StackLayout();
-                stackLayout.SetValue(Grid.RowProperty, 1);
-                stackLayout.SetValue(Grid.ColumnProperty, 1);
-                stackLayout.SetValue(StackLayout.OrientationProperty, StackOrientation.Horizontal);
-                stackLayout.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
+                StackLayout buttonStack = new StackLayout();
+                buttonStack.SetValue(Grid.RowProperty, 1);
+                buttonStack.SetValue(Grid.ColumnProperty, 1);
+                buttonStack.SetValue(StackLayout.OrientationProperty, StackOrientation.Horizontal);
+                buttonStack.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
 
                 Syncfusion.XForms.Buttons.SfButton okButton = new Syncfusion.XForms.Buttons.SfButton();
                 okButton.SetValue(Syncfusion.XForms.Buttons.SfButton.TextProperty, "OK");
                 okButton.SetBinding(Syncfusion.XForms.Buttons.SfButton.CommandProperty, new Binding("CloseWarningAddToCart"));
                 okButton.Style = FindStyle("ButtonClearData");
                 okButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("WarningStyle"));
-                stackLayout.Children.Add(okButton);
+                buttonStack.Children.Add(okButton);
 
                 Syncfusion.XForms.Buttons.SfButton noButton = new Syncfusion.XForms.Buttons.SfButton();
                 noButton.SetValue(Syncfusion.XForms.Buttons.SfButton.TextProperty, "No");
                 noButton.SetBinding(Syncfusion.XForms.Buttons.SfButton.CommandProperty, new Binding("ConfirmationNo"));
                 noButton.Style = FindStyle("ButtonClearData");
                 noButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("ConfirmationStyle"));
-                stackLayout.Children.Add(noButton);
+                buttonStack.Children.Add(noButton);
 
                 Syncfusion.XForms.Buttons.SfButton yesButton = new Syncfusion.XForms.Buttons.SfButton();
                 yesButton.SetValue(Syncfusion.XForms.Buttons.SfButton.TextProperty, "Yes");
@@ -70,10 +54,10 @@ namespace talreZa.Commerce.Mobile.App.Views
                 yesButton.SetBinding(Syncfusion.XForms.Buttons.SfButton.CommandParameterProperty, new Binding("CommandParam"));
                 yesButton.Style = FindStyle("ButtonClearData");
                 yesButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("ConfirmationStyle"));
-                stackLayout.Children.Add(yesButton);
+                buttonStack.Children.Add(yesButton);
 
-                grid2.Children.Add(stackLayout);
-                return grid2;
+                grid.Children.Add(buttonStack);
+                return grid;
             }
 
             private Style FindStyle(string key)
@@ -96,7 +80,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             }
         }
 
-        private sealed partial class bp
+        private sealed partial class RemoveCartItemHeaderTemplate
         {
             internal object[] parentValues;
 

@@ -26,28 +26,28 @@ namespace talreZa.Commerce.Mobile.App.Views
 			label.SetBinding(Label.IsVisibleProperty, new Binding("WarningStyle"));
 			panel.Children.Add(label);
 
-			Label contentWarnig = new Label();
-			contentWarnig.SetBinding(Label.TextProperty, new Binding("ContentWarning"));
-			contentWarnig.SetBinding(Label.IsVisibleProperty, new Binding("CommonLabelEnable"));
-			contentWarnig.Style = (Style)FindResource(new object[] { this }, "LabelUpgradeApp");
-			panel.Children.Add(contentWarnig);
+			Label contentWarning = new Label();
+			contentWarning.SetBinding(Label.TextProperty, new Binding("ContentWarning"));
+			contentWarning.SetBinding(Label.IsVisibleProperty, new Binding("CommonLabelEnable"));
+			contentWarning.Style = (Style)FindResource(new object[] { this }, "LabelUpgradeApp");
+			panel.Children.Add(contentWarning);
 
-			Label SubContentWarning = new Label();
-			SubContentWarning.SetBinding(Label.TextProperty, new Binding("SubContentWarning"));
-			SubContentWarning.SetBinding(Label.IsVisibleProperty, new Binding("WarningStyle"));
-			SubContentWarning.Style = (Style)FindResource(new object[] { this }, "LabelUpgradeApp");
-			SubContentWarning.FontAttributes = FontAttributes.Bold;
-			panel.Children.Add(SubContentWarning);
+			Label subContentWarning = new Label();
+			subContentWarning.SetBinding(Label.TextProperty, new Binding("SubContentWarning"));
+			subContentWarning.SetBinding(Label.IsVisibleProperty, new Binding("WarningStyle"));
+			subContentWarning.Style = (Style)FindResource(new object[] { this }, "LabelUpgradeApp");
+			subContentWarning.FontAttributes = FontAttributes.Bold;
+			panel.Children.Add(subContentWarning);
 
-			WebView pDFView = new WebView();
-			pDFView.SetBinding(IsVisibleProperty, new Binding("HtmlEnable"));
-			pDFView.WidthRequest = 400;
-			pDFView.HeightRequest = 400;
+			WebView pdfView = new WebView();
+			pdfView.SetBinding(IsVisibleProperty, new Binding("HtmlEnable"));
+			pdfView.WidthRequest = 400;
+			pdfView.HeightRequest = 400;
 
 			HtmlWebViewSource html = new HtmlWebViewSource();
 			html.SetBinding(HtmlWebViewSource.HtmlProperty, new Binding("HTMLContent"));
-			pDFView.Source = html;
-			panel.Children.Add(pDFView);
+			pdfView.Source = html;
+			panel.Children.Add(pdfView);
 
 			grid.Children.Add(panel);
 

@@ -31,7 +31,7 @@ namespace talreZa.Commerce.Mobile.App.Views
 
             viewModel.CartView = cart;
 
-            cart.GetListView((OrderViewModel)BindingContext);
+            cart.GetListView(viewModel);
         }
 
         public async Task LoadCatalog()

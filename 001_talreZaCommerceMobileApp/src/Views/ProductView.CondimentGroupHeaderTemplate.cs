@@ -10,7 +10,7 @@ namespace talreZa.Commerce.Mobile.App.Views
         {
             {
                 //Template
-                Frame _frame = new Frame()
+                Frame frame = new Frame()
                 {
                     BorderColor = (Color)Application.Current.Resources["Border"],
                     CornerRadius = 0,
@@ -20,15 +20,15 @@ namespace talreZa.Commerce.Mobile.App.Views
                     VerticalOptions = LayoutOptions.FillAndExpand,
                 };
 
-                Label _labelCondimentTitle = new Label()
+                Label titleLabel = new Label()
                 {
                     Style = (Style)Application.Current.Resources["LabelCondimentTitle"],
                 };
-                _labelCondimentTitle.SetBinding(Label.TextProperty, "Key");
+                titleLabel.SetBinding(Label.TextProperty, "Key");
 
-                _frame.Content = _labelCondimentTitle;
+                frame.Content = titleLabel;
 
-                return _frame;
+                return frame;
             }
         }
     }

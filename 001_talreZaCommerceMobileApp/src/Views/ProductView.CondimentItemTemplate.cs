@@ -6,7 +6,7 @@ namespace talreZa.Commerce.Mobile.App.Views
 {
     public partial class ProductView : ContentView
     {
-        private sealed partial class cb
+        private sealed partial class CondimentItemTemplate
         {
             internal object LoadDataTemplate()
             {

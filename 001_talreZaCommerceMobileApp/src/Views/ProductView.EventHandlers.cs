@@ -16,7 +16,7 @@ namespace talreZa.Commerce.Mobile.App.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductView : ContentView
     {
-        #region Constructor
+        #region Events
         /// <summary>
         /// Occurs when Ok button is clicked in the Quantity list
         /// </summary>
@@ -62,9 +62,9 @@ namespace talreZa.Commerce.Mobile.App.Views
                 condiments.DataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor
                 {
                     PropertyName = "CondimentGroupID",
-                    KeySelector = (object obj1) =>
+                    KeySelector = (object obj) =>
                     {
-                        var item = (obj1 as CondimentGroupViewModel);
+                        var item = (obj as CondimentGroupViewModel);
                         return item.Description;
                     },
                 });

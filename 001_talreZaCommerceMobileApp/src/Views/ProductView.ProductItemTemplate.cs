@@ -50,14 +50,14 @@ namespace talreZa.Commerce.Mobile.App.Views
                         WidthRequest = 400,
                         VerticalOptions = LayoutOptions.CenterAndExpand,
                         RowDefinitions = {
-                                new RowDefinition {Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*")}
+                                new RowDefinition {Height = GridLength.Star}
                             },
                         ColumnDefinitions = {
-                                new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1") },
-                                new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
-                                new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("60")},
-                                new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("30") },
-                                new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1") },
+                                new ColumnDefinition { Width = new GridLength(1) },
+                                new ColumnDefinition { Width = GridLength.Star },
+                                new ColumnDefinition { Width = new GridLength(60)},
+                                new ColumnDefinition { Width = new GridLength(30) },
+                                new ColumnDefinition { Width = new GridLength(1) },
 
                             },
                         Children = {

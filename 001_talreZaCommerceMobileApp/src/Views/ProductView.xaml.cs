@@ -99,7 +99,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             };
             var plusImage = new Image
             {
-                Source = (ImageSource)((IMarkupExtension)new ImageSourceExtension { ImageSource = "plus_icon" }).ProvideValue(null),
+                Source = (ImageSource)new ImageSourceExtension { ImageSource = "plus_icon" }.ProvideValue(null),
                 Aspect = Aspect.AspectFit,
                 Style = (Style)FindResource("QtyImageButton")
             };
@@ -112,7 +112,7 @@ namespace talreZa.Commerce.Mobile.App.Views
             };
             var minusImage = new Image
             {
-                Source = (ImageSource)((IMarkupExtension)new ImageSourceExtension { ImageSource = "minus_icon" }).ProvideValue(null),
+                Source = (ImageSource)new ImageSourceExtension { ImageSource = "minus_icon" }.ProvideValue(null),
                 Aspect = Aspect.AspectFit,
                 Style = (Style)FindResource("QtyImageButton")
             };
@@ -174,10 +174,10 @@ namespace talreZa.Commerce.Mobile.App.Views
 
         private object LoadCondimentItemTemplate()
         {
-            return new cb { parentValues = new object[] { this } }.LoadDataTemplate();
+            return new CondimentItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
         }
 
-        private sealed partial class cb
+        private sealed partial class CondimentItemTemplate
         {
             internal object[] parentValues;
         }

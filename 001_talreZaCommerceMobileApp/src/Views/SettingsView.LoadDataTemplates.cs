@@ -6,7 +6,7 @@ namespace talreZa.Commerce.Mobile.App.Views
     {
         //Methods
         #region Load Data Template
-        private object LoadDataTemplate()
+        private object LoadClearDataContentTemplate()
         {
             var container = new StackLayout();
             container.Padding = new Thickness(10);
@@ -34,13 +34,13 @@ namespace talreZa.Commerce.Mobile.App.Views
                 HorizontalOptions = LayoutOptions.Center
             };
 
-            var popupTitleLable = new Label()
+            var popupTitleLabel = new Label()
             {
                 Text = "Delete Account",
                 Style = FindStyle("PopupTitle"),
             };
 
-            stackLayout.Children.Add(popupTitleLable);
+            stackLayout.Children.Add(popupTitleLabel);
             contentLayout.Children.Add(stackLayout);
             container.Children.Add(contentLayout, 0, 1);
             return container;

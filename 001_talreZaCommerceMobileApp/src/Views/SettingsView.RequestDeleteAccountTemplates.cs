@@ -16,69 +16,69 @@ namespace talreZa.Commerce.Mobile.App.Views {
 			return appValue;
 		}
 
-		private sealed partial class ch
+		private sealed partial class RequestDeleteAccountFooterTemplate
 		{
 			internal object LoadDataTemplate()
 			{
-				var __gd = new global::Xamarin.Forms.Grid ();
-				var __rd1 = new global::Xamarin.Forms.RowDefinition ();
-				__rd1.SetValue (global::Xamarin.Forms.RowDefinition.HeightProperty, new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("*"));
-				__gd.RowDefinitions.Add (__rd1);
-				var __cd1 = new global::Xamarin.Forms.ColumnDefinition ();
-				__cd1.SetBinding (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.Binding ("Padding"));
-				__gd.ColumnDefinitions.Add (__cd1);
-				var __cd2 = new global::Xamarin.Forms.ColumnDefinition ();
-				__cd2.SetValue (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("*"));
-				__gd.ColumnDefinitions.Add (__cd2);
-				var __cd3 = new global::Xamarin.Forms.ColumnDefinition ();
-				__cd3.SetBinding (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.Binding ("Padding"));
-				__gd.ColumnDefinitions.Add (__cd3);
+				var grid = new global::Xamarin.Forms.Grid ();
+				var row = new global::Xamarin.Forms.RowDefinition ();
+				row.SetValue (global::Xamarin.Forms.RowDefinition.HeightProperty, global::Xamarin.Forms.GridLength.Star);
+				grid.RowDefinitions.Add (row);
+				var leftColumn = new global::Xamarin.Forms.ColumnDefinition ();
+				leftColumn.SetBinding (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.Binding ("Padding"));
+				grid.ColumnDefinitions.Add (leftColumn);
+				var middleColumn = new global::Xamarin.Forms.ColumnDefinition ();
+				middleColumn.SetValue (global::Xamarin.Forms.ColumnDefinition.WidthProperty, global::Xamarin.Forms.GridLength.Star);
+				grid.ColumnDefinitions.Add (middleColumn);
+				var rightColumn = new global::Xamarin.Forms.ColumnDefinition ();
+				rightColumn.SetBinding (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.Binding ("Padding"));
+				grid.ColumnDefinitions.Add (rightColumn);
 
-				var __sl2 = new global::Xamarin.Forms.StackLayout ();
-				__sl2.SetValue (global::Xamarin.Forms.Grid.ColumnProperty, 1);
-				__sl2.Orientation = global::Xamarin.Forms.StackOrientation.Horizontal;
-				__sl2.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.End;
-				__sl2.Margin = new global::Xamarin.Forms.Thickness (0d, 0d, 0d, 20d);
+				var buttonStack = new global::Xamarin.Forms.StackLayout ();
+				buttonStack.SetValue (global::Xamarin.Forms.Grid.ColumnProperty, 1);
+				buttonStack.Orientation = global::Xamarin.Forms.StackOrientation.Horizontal;
+				buttonStack.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.End;
+				buttonStack.Margin = new global::Xamarin.Forms.Thickness (0d, 0d, 0d, 20d);
 
-				var __cancel = new global::Syncfusion.XForms.Buttons.SfButton ();
-				__cancel.SetValue (global::Syncfusion.XForms.Buttons.SfButton.TextProperty, "Cancel");
-				__cancel.SetBinding (global::Syncfusion.XForms.Buttons.SfButton.CommandProperty, new global::Xamarin.Forms.Binding ("UnconfirmDeleted"));
-				__cancel.Style = (global::Xamarin.Forms.Style)FindStaticResource (parentValues, "ButtonClearData");
-				__sl2.Children.Add (__cancel);
+				var cancelButton = new global::Syncfusion.XForms.Buttons.SfButton ();
+				cancelButton.SetValue (global::Syncfusion.XForms.Buttons.SfButton.TextProperty, "Cancel");
+				cancelButton.SetBinding (global::Syncfusion.XForms.Buttons.SfButton.CommandProperty, new global::Xamarin.Forms.Binding ("UnconfirmDeleted"));
+				cancelButton.Style = (global::Xamarin.Forms.Style)FindStaticResource (parentValues, "ButtonClearData");
+				buttonStack.Children.Add (cancelButton);
 
-				var __confirm = new global::Syncfusion.XForms.Buttons.SfButton ();
-				__confirm.SetValue (global::Syncfusion.XForms.Buttons.SfButton.TextProperty, "Confirm");
-				__confirm.SetBinding (global::Syncfusion.XForms.Buttons.SfButton.CommandProperty, new global::Xamarin.Forms.Binding ("ConfirmDeleted"));
-				__confirm.Style = (global::Xamarin.Forms.Style)FindStaticResource (parentValues, "ButtonClearData");
-				__sl2.Children.Add (__confirm);
+				var confirmButton = new global::Syncfusion.XForms.Buttons.SfButton ();
+				confirmButton.SetValue (global::Syncfusion.XForms.Buttons.SfButton.TextProperty, "Confirm");
+				confirmButton.SetBinding (global::Syncfusion.XForms.Buttons.SfButton.CommandProperty, new global::Xamarin.Forms.Binding ("ConfirmDeleted"));
+				confirmButton.Style = (global::Xamarin.Forms.Style)FindStaticResource (parentValues, "ButtonClearData");
+				buttonStack.Children.Add (confirmButton);
 
-				__gd.Children.Add (__sl2);
-				return __gd;
+				grid.Children.Add (buttonStack);
+				return grid;
 			}
 			
 		}
-		private sealed class ci
+		private sealed class RequestDeleteAccountContentTemplate
 		{
 			internal object[] parentValues;
 			internal SettingsView root;
 			internal object LoadDataTemplate()
 			{
-				var __sl5 = new global::Xamarin.Forms.StackLayout ();
-				__sl5.Padding = new global::Xamarin.Forms.Thickness (10d);
-				var __sl4 = new global::Xamarin.Forms.StackLayout ();
-				global::Xamarin.Forms.Label __element = new global::Xamarin.Forms.Label ();
-				__element.SetValue (global::Xamarin.Forms.Label.TextProperty, "Are you sure you want your account to be deleted?\nIf you proceed, along with your personal data any unused loyalty points will be irreversibly deleted.");
-				__element.Style = (global::Xamarin.Forms.Style)FindStaticResource (parentValues, "LabelSetting");
-				__element.TextColor = new global::Xamarin.Forms.Color (0d, 0d, 0d, 1d);
-				__element.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.Start;
-				__element.HorizontalTextAlignment = (global::Xamarin.Forms.TextAlignment)new global::Xamarin.Forms.TextAlignmentConverter ().ConvertFromInvariantString ("Start");
-				__sl4.Children.Add (__element);
-				__sl5.Children.Add (__sl4);
-				return __sl5;
+				var container = new global::Xamarin.Forms.StackLayout ();
+				container.Padding = new global::Xamarin.Forms.Thickness (10d);
+				var messageStack = new global::Xamarin.Forms.StackLayout ();
+				global::Xamarin.Forms.Label messageLabel = new global::Xamarin.Forms.Label ();
+				messageLabel.SetValue (global::Xamarin.Forms.Label.TextProperty, "Are you sure you want your account to be deleted?\nIf you proceed, along with your personal data any unused loyalty points will be irreversibly deleted.");
+				messageLabel.Style = (global::Xamarin.Forms.Style)FindStaticResource (parentValues, "LabelSetting");
+				messageLabel.TextColor = new global::Xamarin.Forms.Color (0d, 0d, 0d, 1d);
+				messageLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.Start;
+				messageLabel.HorizontalTextAlignment = global::Xamarin.Forms.TextAlignment.Start;
+				messageStack.Children.Add (messageLabel);
+				container.Children.Add (messageStack);
+				return container;
 			}
 			
 		}
-		private sealed partial class ch
+		private sealed partial class RequestDeleteAccountFooterTemplate
 		{
 			internal object[] parentValues;
 			internal SettingsView root;

@@ -14,11 +14,11 @@ namespace talreZa.Commerce.Mobile.App.Views
 
             var parents = new object[] { this };
             popup.PopupView.HeaderTemplate = CreateClearDataHeaderTemplate();
-            popup.PopupView.ContentTemplate = new DataTemplate(LoadDataTemplate);
+            popup.PopupView.ContentTemplate = new DataTemplate(LoadClearDataContentTemplate);
             popup.PopupView.FooterTemplate = CreateClearDataFooterTemplate();
             popupDeleteAccount.PopupView.HeaderTemplate = new DataTemplate(new DeleteAccountHeaderTemplate { parentValues = parents, root = this }.LoadDataTemplate);
-            popupDeleteAccount.PopupView.ContentTemplate = new DataTemplate(new ci { parentValues = parents, root = this }.LoadDataTemplate);
-            popupDeleteAccount.PopupView.FooterTemplate = new DataTemplate(new ch { parentValues = parents, root = this }.LoadDataTemplate);
+            popupDeleteAccount.PopupView.ContentTemplate = new DataTemplate(new RequestDeleteAccountContentTemplate { parentValues = parents, root = this }.LoadDataTemplate);
+            popupDeleteAccount.PopupView.FooterTemplate = new DataTemplate(new RequestDeleteAccountFooterTemplate { parentValues = parents, root = this }.LoadDataTemplate);
             popupConfirmDeleteAccount.PopupView.HeaderTemplate = new DataTemplate(LoadDeleteAccountTemplate);
             popupConfirmDeleteAccount.PopupView.ContentTemplate = new DataTemplate(() => new ContentView().LoadFromXaml(Extensions.GetXamlResource(GetType().Assembly, "Views/SettingsView.ConfirmDeleteAccount.xaml")));
             popupConfirmDeleteAccount.PopupView.FooterTemplate = new DataTemplate(new DeleteAccountFooterTemplate { parentValues = parents, root = this }.LoadDataTemplate);

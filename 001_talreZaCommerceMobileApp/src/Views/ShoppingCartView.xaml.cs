@@ -27,9 +27,9 @@ namespace talreZa.Commerce.Mobile.App.Views
                 cart.DataSource.GroupDescriptors.Add(new GroupDescriptor()
                 {
                     PropertyName = "ID",
-                    KeySelector = (object obj1) =>
+                    KeySelector = (object obj) =>
                     {
-                        var item = (obj1 as CartItemModel);
+                        var item = (obj as CartItemModel);
                         return item.ID;
                     },
                 });

@@ -192,7 +192,7 @@ namespace talreZa.Commerce.Mobile.App.Views
         private sealed class ReceiptContentsCellTemplate
         {
             internal TransactionHistoryView root;
-            internal object LoadDataTemplate() => root.LoadDataTemplate();
+            internal object LoadDataTemplate() => root.CreateReceiptButtonCell();
         }
 
         private sealed class ReceiptPopupHeaderTemplate
