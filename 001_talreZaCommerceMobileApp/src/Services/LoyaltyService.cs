@@ -130,8 +130,7 @@ namespace talreZa.Commerce.Mobile.App.Services
 
         public async Task<List<ServerTransactionModel>> GetOrderHistories(string customerId, string startDateValue, string endDateValue, string orderView)
         {
-            var parameter = $"/Plugins/Xpress/GetTransaction?customerId={customerId}";
-            return await GetListFromService<ServerTransactionModel>(parameter);
+            return await GetListFromService<ServerTransactionModel>($"/Plugins/Xpress/GetTransaction?customerId={customerId}");
         }
 
         public async Task<bool> SendReceipt(string orderId, string email)

@@ -258,10 +258,10 @@ namespace talreZa.Commerce.Mobile.App.Services
                 }
                 else
                 {
-                    var unique_user = users.FirstOrDefault();
-                    if (unique_user != null)
+                    var uniqueUser = users.FirstOrDefault();
+                    if (uniqueUser != null)
                     {
-                        var res = await _storageService.DeleteUniqueUserAsync(unique_user);
+                        var res = await _storageService.DeleteUniqueUserAsync(uniqueUser);
                         if(res > 0)
                         {
                             Settings.UserId = string.Empty;

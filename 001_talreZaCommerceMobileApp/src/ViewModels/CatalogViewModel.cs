@@ -44,15 +44,14 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             if (!Settings.StoreClosed)
             {
-                var result = await ProductService.Instance.GetCategories();
-                var _categories = result;
+                var categories = await ProductService.Instance.GetCategories();
 
-                if (_categories != null && _categories.Count > 0)
+                if (categories != null && categories.Count > 0)
                 {
                     Config.IsCategoryAvailable = true;
                     Config.Categories = new ObservableCollection<Category>();
 
-                    foreach (Category cat in _categories)
+                    foreach (Category cat in categories)
                     {
                         Config.Categories.Add(cat);
                     }
@@ -93,10 +92,10 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             if (CatalogOpacity == 1)
             {
-                OrderViewModel topsOrderViewModel = (OrderViewModel)(((NavigationPage)Application.Current.MainPage).CurrentPage as OrderPage).BindingContext;
-                if (topsOrderViewModel != null)
+                OrderViewModel topOrderViewModel = (OrderViewModel)(((NavigationPage)Application.Current.MainPage).CurrentPage as OrderPage).BindingContext;
+                if (topOrderViewModel != null)
                 {
-                    topsOrderViewModel.IsLoading = false;
+                    topOrderViewModel.IsLoading = false;
                 }
             }
         }

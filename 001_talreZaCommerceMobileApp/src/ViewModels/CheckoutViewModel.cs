@@ -21,8 +21,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                 {
                     OpenDatePickup = true;
                     OpenTimePickup = false;
-                    Syncfusion.SfPicker.XForms.SfPicker itemList = param as Syncfusion.SfPicker.XForms.SfPicker;
-                    itemList.IsOpen = false;
+                    Syncfusion.SfPicker.XForms.SfPicker picker = param as Syncfusion.SfPicker.XForms.SfPicker;
+                    picker.IsOpen = false;
                 }
             });
 
@@ -302,11 +302,11 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             if (!string.IsNullOrEmpty(ShippingOption.ServerCurrentTime))
             {
-                var str = ShippingOption.ServerCurrentTime.Split(' ');
-                if (str.Length == 2 && !string.IsNullOrEmpty(str[0]) && !string.IsNullOrEmpty(str[1]))
+                var serverTimeParts = ShippingOption.ServerCurrentTime.Split(' ');
+                if (serverTimeParts.Length == 2 && !string.IsNullOrEmpty(serverTimeParts[0]) && !string.IsNullOrEmpty(serverTimeParts[1]))
                 {
-                    var strDate = str[0].Split('/');
-                    var strTime = str[1].Split(':');
+                    var strDate = serverTimeParts[0].Split('/');
+                    var strTime = serverTimeParts[1].Split(':');
                     if (strDate.Length == 3 && strTime.Length == 2)
                     {
                         int day = 0;
@@ -331,8 +331,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                             if ((minutes % (MinutesTimeInterval)) != 0)
                             {
-                                int minutesEffective = MinutesTimeInterval * ((minutes / MinutesTimeInterval) + 1);
-                                minutes = minutesEffective;
+                                minutes = MinutesTimeInterval * ((minutes / MinutesTimeInterval) + 1);
 
                                 if (minutes >= 60)
                                 {
@@ -629,8 +628,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                 if (selectedMinutes != 0 && selectedMinutes % interval != 0)
                 {
-                    var minutesAdded = interval * ((selectedMinutes / interval) + 1);
-                    selectedMinutes = minutesAdded;
+                    selectedMinutes = interval * ((selectedMinutes / interval) + 1);
                 }
             }
 

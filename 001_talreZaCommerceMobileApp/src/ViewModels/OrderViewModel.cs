@@ -935,12 +935,12 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                     if (response != null && response.Data != null && response.Data.Count > 0)
                     {
-                        Order temp = response.Data.First();
+                        Order cancelledOrder = response.Data.First();
 
-                        if (temp.Errors != null && temp.Errors.Count > 0)
+                        if (cancelledOrder.Errors != null && cancelledOrder.Errors.Count > 0)
                         {
                             TitleWarning = "Failed to Cancel Order";
-                            ContentWarning = "Your Order cannot be cancelled. Message: " + string.Join("\r\n", temp.Errors);
+                            ContentWarning = "Your Order cannot be cancelled. Message: " + string.Join("\r\n", cancelledOrder.Errors);
                             WarningStyle = true;
                             ConfirmationStyle = false;
                             DisplayWarning = true;
@@ -1249,9 +1249,9 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                 ProductOrderViewModel.IsMultiSKU = products.Count > 1;
 
                 var items = new ObservableRangeCollection<Item>();
-                foreach (var itm in products)
+                foreach (var product in products)
                 {
-                    var selected = itm.ID == prodId ? true : false;
+                    var selected = product.ID == prodId ? true : false;
                     var quantity = 1;
 
                     if (isUpdate)
@@ -1264,26 +1264,26 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                         selected = selected && item.Selected;
                     }
 
-                    var itm2 = new Item()
+                    var productItem = new Item()
                     {
-                        Id = itm.ID.ToString(),
-                        Text = itm.FullDescription,
-                        Description = itm.Description,
-                        Price = itm.OriginalPrice,
-                        PriceCaption = "$" + itm.OriginalPrice.ToString("###,##0.00"),
-                        ImageUrl = itm.ImageUrl,
+                        Id = product.ID.ToString(),
+                        Text = product.FullDescription,
+                        Description = product.Description,
+                        Price = product.OriginalPrice,
+                        PriceCaption = "$" + product.OriginalPrice.ToString("###,##0.00"),
+                        ImageUrl = product.ImageUrl,
                         Selected = selected,
                         Quantity = quantity
                     };
 
-                    if (itm2.Selected)
+                    if (productItem.Selected)
                     {
-                        itemTotal += itm2.Price * quantity;
-                        ProductOrderViewModel.SelectedItem = itm2;
-                        ProductOrderViewModel.SelectedProductImageUrl = itm2.ImageUrl;
+                        itemTotal += productItem.Price * quantity;
+                        ProductOrderViewModel.SelectedItem = productItem;
+                        ProductOrderViewModel.SelectedProductImageUrl = productItem.ImageUrl;
                     }
 
-                    foreach (var cond in itm.CondimentGroups)
+                    foreach (var cond in product.CondimentGroups)
                     {
                         var condGroup = new CondimentGroup()
                         {
@@ -1314,10 +1314,10 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                             });
                         }
 
-                        itm2.CondimentGroups.Add(condGroup);
+                        productItem.CondimentGroups.Add(condGroup);
                     }
 
-                    items.Add(itm2);
+                    items.Add(productItem);
                 }
 
                 ProductOrderViewModel.ProductListHeight = double.Parse(items.Count.ToString()) * 50;
@@ -1326,8 +1326,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                 ProductOrderViewModel.Items.AddRange(items);
 
-                var hasZeroImages = products.Where(x => x.ImageUrl.Contains("default-image")).ToList();
-                ProductOrderViewModel.IsProductImageVisible = hasZeroImages.Count == products.Count ? false : true;
+                var defaultImageProducts = products.Where(x => x.ImageUrl.Contains("default-image")).ToList();
+                ProductOrderViewModel.IsProductImageVisible = defaultImageProducts.Count == products.Count ? false : true;
             }
 
             if (ProductOrderViewModel.ProductListView != null)
@@ -1443,16 +1443,16 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                     {
                         // check condiments
                         var canAdd = true;
-                        var conditionalConditions = ProductOrderViewModel.SelectedItem.CondimentGroups.Where(x => !x.IsMultipleOption);
+                        var requiredCondimentGroups = ProductOrderViewModel.SelectedItem.CondimentGroups.Where(x => !x.IsMultipleOption);
 
-                        if (conditionalConditions != null)
+                        if (requiredCondimentGroups != null)
                         {
                             var requiredCondimentGroupsNeeded = "";
-                            var selectedConditions = ProductOrderViewModel.SelectedItem.SelectedCondiment;
+                            var selectedCondiments = ProductOrderViewModel.SelectedItem.SelectedCondiment;
 
-                            foreach (var cg in conditionalConditions)
+                            foreach (var cg in requiredCondimentGroups)
                             {
-                                if (!selectedConditions.Any(x => x.CondimentGroupId == cg.CondimentGroupID.ToString()))
+                                if (!selectedCondiments.Any(x => x.CondimentGroupId == cg.CondimentGroupID.ToString()))
                                 {
                                     if (!string.IsNullOrEmpty(requiredCondimentGroupsNeeded))
                                     {
@@ -1597,15 +1597,15 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                         }
                         else
                         {
-                            var response2 = await _shoppingCartService.ProceedOrder(CustomerId, CheckoutViewModel.ShippingOption, CheckoutViewModel.RecurringOrder);
+                            var proceedOrderResult = await _shoppingCartService.ProceedOrder(CustomerId, CheckoutViewModel.ShippingOption, CheckoutViewModel.RecurringOrder);
 
-                            if (response2 != null)
+                            if (proceedOrderResult != null)
                             {
-                                if (response2.Data != null)
+                                if (proceedOrderResult.Data != null)
                                 {
-                                    if (response2.Data.Count > 0)
+                                    if (proceedOrderResult.Data.Count > 0)
                                     {
-                                        var result = response2.Data[0];
+                                        var result = proceedOrderResult.Data[0];
                                         Order = result;
 
                                         // clear items
@@ -1633,18 +1633,18 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                                 {
                                     IsLoading = false;
                                     IsBusy = false;
-                                    if (response2.ResultStatus != null)
+                                    if (proceedOrderResult.ResultStatus != null)
                                     {
-                                        if (response2.ResultStatus.StatusCode == StatusCode.Forbidden)
+                                        if (proceedOrderResult.ResultStatus.StatusCode == StatusCode.Forbidden)
                                         {
                                             await Application.Current.MainPage.DisplayAlert("Login Required", "Your session has expired. Please re-login.", "OK");
                                             await SettingsService.Instance.HandleForceLogout();
                                             await NavigateToHome(true);
                                             return;
                                         }
-                                        else if (response2.ResultStatus.StatusCode == StatusCode.Warning)
+                                        else if (proceedOrderResult.ResultStatus.StatusCode == StatusCode.Warning)
                                         {
-                                            var responseMessage = response2.ResultStatus.Message;
+                                            var responseMessage = proceedOrderResult.ResultStatus.Message;
                                             await Application.Current.MainPage.DisplayAlert("Proceed Order", responseMessage, "OK");
 
                                             if (responseMessage.ToLower() == "cart is empty")
@@ -1658,9 +1658,9 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                                         }
                                         else
                                         {
-                                            if (!string.IsNullOrEmpty(response2.ResultStatus.Message))
+                                            if (!string.IsNullOrEmpty(proceedOrderResult.ResultStatus.Message))
                                             {
-                                                await Application.Current.MainPage.DisplayAlert("Placing Order", response2.ResultStatus.Message, "OK");
+                                                await Application.Current.MainPage.DisplayAlert("Placing Order", proceedOrderResult.ResultStatus.Message, "OK");
                                             }
                                         }
                                     }
@@ -1916,17 +1916,17 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                 if (existingProduct != null)
                 {
-                    var condimentGroupCount = 0;
+                    var matchingCondimentCount = 0;
 
                     foreach (var cond in existingProduct.Condiments)
                     {
                         if (this.ProductOrderViewModel.SelectedItem.SelectedCondiment.Any(x => x.CondimentGroupId == cond.CondimentGroupId && x.CondimentID == cond.CondimentID))
                         {
-                            condimentGroupCount++;
+                            matchingCondimentCount++;
                         }
                     }
 
-                    if (((existingProduct.Condiments.Count != this.ProductOrderViewModel.SelectedItem.SelectedCondiment.Count) || condimentGroupCount != existingProduct.Condiments.Count))
+                    if (((existingProduct.Condiments.Count != this.ProductOrderViewModel.SelectedItem.SelectedCondiment.Count) || matchingCondimentCount != existingProduct.Condiments.Count))
                     {
                         existingProduct = null;
                     }
@@ -1934,7 +1934,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                 if (existingProduct == null)
                 {
-                    var existingProductModel = new CartItemModel()
+                    var newCartItem = new CartItemModel()
                     {
                         ProductId = this.ProductOrderViewModel.SelectedItem.Id,
                         Quantity = this.ProductOrderViewModel.SelectedItem.Quantity,
@@ -1945,7 +1945,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                     {
                         foreach (var cond in this.ProductOrderViewModel.SelectedItem.SelectedCondiment)
                         {
-                            existingProductModel.Condiments.Add(new CondimentItemModel()
+                            newCartItem.Condiments.Add(new CondimentItemModel()
                             {
                                 UID = cond.UID,
                                 CondimentID = cond.CondimentID,
@@ -1958,7 +1958,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                     }
 
-                    var response = await _shoppingCartService.AddProductToCart(existingProductModel);
+                    var response = await _shoppingCartService.AddProductToCart(newCartItem);
 
                     if (response != null)
                     {
@@ -1990,12 +1990,12 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             if (App.PageContents.ContainsKey("OrderPage"))
             {
-                orderPage = App.PageContents["OrderPage"] as ContentPage;
+                orderPage = App.PageContents["OrderPage"];
             }
 
             if (App.PageContents.ContainsKey("MainPage"))
             {
-                homePage = App.PageContents["MainPage"] as ContentPage;
+                homePage = App.PageContents["MainPage"];
             }
 
             var service = DependencyService.Resolve<ShoppingCartService>();
@@ -2343,7 +2343,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             if (App.PageContents.ContainsKey("MainPage"))
             {
-                var homePage = (App.PageContents["MainPage"] as ContentPage);
+                var homePage = App.PageContents["MainPage"];
                 if (homePage != null)
                 {
                     ((MainPageViewModel)homePage.BindingContext).IsLoading = true;

@@ -37,7 +37,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
         private ObservableCollection<int> _quantities;
         private bool _isCondimentExist;
         private bool _useNavigationButton = false;
-        private bool _stopScroll = false;
+        private bool _startScroll = false;
         private int _counterDraggingScroll = 0;
         private bool _isMultiSKU = false;
         private Command<SfListView> _loadedCommand;
@@ -133,7 +133,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
             }
         }
 
-        public bool UpdatMode
+        public bool UpdateMode
         {
             get
             {
@@ -294,10 +294,10 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
         public bool StartScroll
         {
-            get { return _stopScroll; }
+            get { return _startScroll; }
             set
             {
-                SetProperty(ref _stopScroll, value);
+                SetProperty(ref _startScroll, value);
             }
         }
 
@@ -568,23 +568,23 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                     if (item.CondimentGroups != null && item.CondimentGroups.Count > 0)
                     {
-                        foreach (var itemLoop in item.CondimentGroups)
+                        foreach (var condimentGroup in item.CondimentGroups)
                         {
-                            foreach (var condiment in itemLoop.Condiments)
+                            foreach (var condiment in condimentGroup.Condiments)
                             {
                                 CondimentGroupViewModel condimentItem = new CondimentGroupViewModel
                                 {
                                     UID = condiment.UID,
-                                    CondimentGroupID = itemLoop.CondimentGroupID,
-                                    IsMultiple = itemLoop.IsMultipleOption,
-                                    Description = itemLoop.Description,
+                                    CondimentGroupID = condimentGroup.CondimentGroupID,
+                                    IsMultiple = condimentGroup.IsMultipleOption,
+                                    Description = condimentGroup.Description,
                                     CondimentId = condiment.CondimentID,
                                     CondimentDescription = condiment.Description,
                                     IsChargeable = condiment.IsChargeable,
                                     PLUId = condiment.PLUID,
                                     PriceCaption = condiment.Price > 0.0m ? "$" + string.Format("{0:0.00}", condiment.Price) : "",
                                     Price = condiment.Price,
-                                    Selected = item.SelectedCondiment.Any(x => x.CondimentGroupId == itemLoop.CondimentGroupID.ToString() && x.CondimentID == condiment.CondimentID)
+                                    Selected = item.SelectedCondiment.Any(x => x.CondimentGroupId == condimentGroup.CondimentGroupID.ToString() && x.CondimentID == condiment.CondimentID)
                                 };
 
                                 dataList.Add(condimentItem);
@@ -813,23 +813,23 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
             if (item.CondimentGroups != null && item.CondimentGroups.Count > 0)
             {
-                foreach (var itemLoop in item.CondimentGroups)
+                foreach (var condimentGroup in item.CondimentGroups)
                 {
-                    foreach (var condiment in itemLoop.Condiments)
+                    foreach (var condiment in condimentGroup.Condiments)
                     {
                         CondimentGroupViewModel condimentItem = new CondimentGroupViewModel
                         {
                             UID = condiment.UID,
-                            CondimentGroupID = itemLoop.CondimentGroupID,
-                            IsMultiple = itemLoop.IsMultipleOption,
-                            Description = itemLoop.Description,
+                            CondimentGroupID = condimentGroup.CondimentGroupID,
+                            IsMultiple = condimentGroup.IsMultipleOption,
+                            Description = condimentGroup.Description,
                             CondimentId = condiment.CondimentID,
                             CondimentDescription = condiment.Description,
                             IsChargeable = condiment.IsChargeable,
                             PLUId = condiment.PLUID,
                             PriceCaption = condiment.Price > 0.0m ? "$" + string.Format("{0:0.00}", condiment.Price) : "",
                             Price = condiment.Price,
-                            Selected = item.SelectedCondiment.Any(x => x.CondimentGroupId == itemLoop.CondimentGroupID.ToString() && x.CondimentID == condiment.CondimentID)
+                            Selected = item.SelectedCondiment.Any(x => x.CondimentGroupId == condimentGroup.CondimentGroupID.ToString() && x.CondimentID == condiment.CondimentID)
                         };
 
                         dataList.Add(condimentItem);

@@ -84,8 +84,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 				}
                 if (!string.IsNullOrEmpty(Settings.UserPhone))
                 {
-                    string newPhone = Settings.UserPhone.Substring(Settings.UserPhone.Length - 3, 3);
-                    VerificationDeleteAccountMessage = "To proceed with account deletion, please enter the SMS code we have sent to your mobile number ending in " + newPhone;
+                    string phoneLastDigits = Settings.UserPhone.Substring(Settings.UserPhone.Length - 3, 3);
+                    VerificationDeleteAccountMessage = "To proceed with account deletion, please enter the SMS code we have sent to your mobile number ending in " + phoneLastDigits;
                 }
             });
 
@@ -126,8 +126,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 			});
 
 			//Get the app version and build our the display string
-			var platformMethods = DependencyService.Get<IPlatformMethods>();
-			platformMethods.GetAppVersion();
+			DependencyService.Get<IPlatformMethods>().GetAppVersion();
 
 			AppVersion = "v" + Config.AppVersion;
 		}

@@ -17,7 +17,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 	public class ShoppingCartViewModel : BaseViewModel
 	{
 		#region Fields
-		private ObservableCollection<CartItemModel> _cart;
+		private ObservableCollection<CartItemModel> _cartItems;
 		private SfListView _cartListView;
 		private Command<ItemTappedEventArgs> _tapCommand;
 		private Command<QueryItemSizeEventArgs> _queryItemSizeCommand;
@@ -43,8 +43,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
 		#region Properties
 		public ObservableCollection<CartItemModel> CartItems {
-			get => _cart;
-			set => SetProperty(ref _cart, value);
+			get => _cartItems;
+			set => SetProperty(ref _cartItems, value);
 		}
 
 		public bool ReloadCart
@@ -122,15 +122,15 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 									{
 										decimal totalCondimentPrice = 0;
 										totalCondimentPrice = 0;
-										var i = CartItems.Where(x => x.ID == item.ID).ToList();
-										if (i != null && i.Count > 0)
+										var itemsWithSameId = CartItems.Where(x => x.ID == item.ID).ToList();
+										if (itemsWithSameId != null && itemsWithSameId.Count > 0)
 										{
-											foreach (var j in i)
+											foreach (var sameIdItem in itemsWithSameId)
 											{
-												if (!String.IsNullOrEmpty(j.CondimentName) && !string.IsNullOrEmpty(j.CondimentPrice))
+												if (!String.IsNullOrEmpty(sameIdItem.CondimentName) && !string.IsNullOrEmpty(sameIdItem.CondimentPrice))
 												{
 													decimal price = 0;
-													decimal.TryParse(j.CondimentPrice.Trim('$'), out price);
+													decimal.TryParse(sameIdItem.CondimentPrice.Trim('$'), out price);
 
 													totalCondimentPrice = totalCondimentPrice + price;
 												}

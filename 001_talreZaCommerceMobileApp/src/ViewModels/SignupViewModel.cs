@@ -231,16 +231,16 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                         if (App.TabContents.ContainsKey("AccessCode"))
                         {
-                            AccessCodePage _accessCodePage = (AccessCodePage)App.TabContents["AccessCode"];
-                            if (_accessCodePage != null)
+                            AccessCodePage accessCodePage = (AccessCodePage)App.TabContents["AccessCode"];
+                            if (accessCodePage != null)
                             {
-                                _accessCodePage.LoadAccessCode(user);
+                                accessCodePage.LoadAccessCode(user);
                                 MainTabbedPage mainTab = (App.Current.MainPage as NavigationPage).CurrentPage as MainTabbedPage;
-                                var _mainPage = (MainPageViewModel)mainTab.BindingContext;
-                                LoadingText += $"Loading user in Access Code view and navigate. {((AccessCodeViewModel)_accessCodePage.BindingContext).User.CustomerId} " +
-                                    $"EnableTab:{_mainPage.EnableTab} UseXpressView:{_mainPage.UseXpressView} UseLoyaltyView:{_mainPage.UseLoyaltyView}" +
+                                var mainPageViewModel = (MainPageViewModel)mainTab.BindingContext;
+                                LoadingText += $"Loading user in Access Code view and navigate. {((AccessCodeViewModel)accessCodePage.BindingContext).User.CustomerId} " +
+                                    $"EnableTab:{mainPageViewModel.EnableTab} UseXpressView:{mainPageViewModel.UseXpressView} UseLoyaltyView:{mainPageViewModel.UseLoyaltyView}" +
                                     $"{Environment.NewLine}";
-                                LoadingText += $"Change tab message: {mainTab.ChangeTab("Home", _accessCodePage)}";
+                                LoadingText += $"Change tab message: {mainTab.ChangeTab("Home", accessCodePage)}";
                             }
                         }
                     }

@@ -26,7 +26,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
         private string _receiptOrderId;
         private string _message;
         private bool _sendSuccess;
-        private bool _sendfail;
+        private bool _sendFail;
 
         /// <summary>
         /// Transactions property
@@ -68,8 +68,8 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
         public bool SendFail
         {
-            get => _sendfail;
-            set => SetProperty(ref _sendfail, value);
+            get => _sendFail;
+            set => SetProperty(ref _sendFail, value);
         }
         public string ReceiptOrderId
         {
@@ -114,8 +114,7 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                         if (emailValidation.Match(Email).Success)                                                                                           // email format is valid
                         {
                             var receiptNo = param.ToString();
-                            var emailAddress = Email;
-                            var sentSuccess = await LoyaltyService.Instance.SendReceipt(receiptNo, emailAddress);
+                            var sentSuccess = await LoyaltyService.Instance.SendReceipt(receiptNo, Email);
                             SendSuccess = sentSuccess;
                             SendFail = !sentSuccess;
                             SendEnabled = !sentSuccess;
@@ -176,9 +175,9 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
 
                 List<ServerTransactionModel> orders = await LoyaltyService.Instance.GetOrderHistories(Settings.UserId, string.Empty, string.Empty, take);
                 if (orders != null) {
-                    foreach (ServerTransactionModel d in orders) {
+                    foreach (ServerTransactionModel order in orders) {
                         DateTime collectionDateTime = DateTime.Now;
-                        string[] collectionDateSplit = d.CollectionDate.Split(':');
+                        string[] collectionDateSplit = order.CollectionDate.Split(':');
                         if (collectionDateSplit != null && collectionDateSplit.Length == 2) {
                             int hour = 0;
                             int minute = 0;
@@ -187,16 +186,16 @@ namespace talreZa.Commerce.Mobile.App.ViewModels
                             collectionDateTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, hour, minute, 0);
                         }
                         Transactions.Add(new TransactionModel {
-                            OrderId = d.Id.ToString(),
-                            ReceiptNumber = "#" + d.Id.ToString(),
-                            TotalAmount = d.OrderTotal,
-                            TransactionDate = d.CreatedOn,
+                            OrderId = order.Id.ToString(),
+                            ReceiptNumber = "#" + order.Id.ToString(),
+                            TotalAmount = order.OrderTotal,
+                            TransactionDate = order.CreatedOn,
                             CollectionDate = collectionDateTime.ToString("hh:mm tt"),
-                            TransactionType = d.PaymentStatus == "Refunded" ? "Refund" : "Purchase",
-                            ReceiptContents = d.InvoiceImageUrl,
+                            TransactionType = order.PaymentStatus == "Refunded" ? "Refund" : "Purchase",
+                            ReceiptContents = order.InvoiceImageUrl,
                             Content = new ReceiptContent {
-                                OrderId = d.Id.ToString(),
-                                InvoiceUrl = d.InvoiceImageUrl
+                                OrderId = order.Id.ToString(),
+                                InvoiceUrl = order.InvoiceImageUrl
                             }
                         });
                     }
