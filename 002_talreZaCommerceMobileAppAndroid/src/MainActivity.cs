@@ -26,10 +26,10 @@ namespace talreZa.Commerce.Mobile.App.Droid
         public static int NOTIFICATION_ID = 0;
 
         // Identifier for the permission request
-        public static int REQUEST_P0STNOTIFICATIONS = 10023;
+        public static int REQUEST_POSTNOTIFICATIONS = 10023;
         // Permissions that need to be explicitly requested from end user.
         public static string POST_NOTIFICATIONS_PERMISSION  = Manifest.Permission.PostNotifications;
-        private string[] reqestPermission = new string[] { Manifest.Permission.PostNotifications };
+        private string[] requestPermission = new string[] { Manifest.Permission.PostNotifications };
         private static int  ANDROID_BUILD_VERSION_TIRAMISU = 33;
         protected override async void OnCreate(Bundle savedInstanceState)
         {
@@ -80,7 +80,7 @@ namespace talreZa.Commerce.Mobile.App.Droid
             Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
-            if (requestCode == REQUEST_P0STNOTIFICATIONS) {
+            if (requestCode == REQUEST_POSTNOTIFICATIONS) {
                 if (grantResults.Length == 0)
                 {
                     Android.Util.Log.Info("error", "User interaction was cancelled.");
@@ -143,9 +143,9 @@ namespace talreZa.Commerce.Mobile.App.Droid
             }
         }
 
-        private bool CheckPermissionGranted(string Permissions)
+        private bool CheckPermissionGranted(string permission)
         {
-            if (ContextCompat.CheckSelfPermission(this, Permissions) != (int)Android.Content.PM.Permission.Granted)
+            if (ContextCompat.CheckSelfPermission(this, permission) != (int)Android.Content.PM.Permission.Granted)
             {
                 // Permission is not granted
                 return false;
@@ -162,14 +162,14 @@ namespace talreZa.Commerce.Mobile.App.Droid
             if (ActivityCompat.ShouldShowRequestPermissionRationale(this,
                                                                     POST_NOTIFICATIONS_PERMISSION))
             {
-                ActivityCompat.RequestPermissions(this, reqestPermission,
-                    REQUEST_P0STNOTIFICATIONS);
+                ActivityCompat.RequestPermissions(this, requestPermission,
+                    REQUEST_POSTNOTIFICATIONS);
             }
             else
             {
                 // Request the permission. The result will be received in onRequestPermissionResult().
-                ActivityCompat.RequestPermissions(this, reqestPermission,
-                   REQUEST_P0STNOTIFICATIONS);
+                ActivityCompat.RequestPermissions(this, requestPermission,
+                   REQUEST_POSTNOTIFICATIONS);
             }
         }
     }
